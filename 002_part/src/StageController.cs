@@ -814,7 +814,7 @@ public class StageController : MonoBehaviour
                 bossZombieContainer.HitBullet(damege);
             }
 
-            Common.InGameController.multiTopViewContainer.UpdateBossHP(bossZombieContainer.hp);
+            Common.InGameController.multiTopViewContainer.UpdateBossHP((int)bossZombieContainer.hp);
         }
     }
 

@@ -94,7 +94,7 @@ namespace UnityEngine
         /// <summary>Forgets every object and restarts the clock: a fresh start of the game.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) go.destroyed = true;
+            foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); destroyQueue.Clear(); invokes.Clear(); later.Clear(); inside.Clear(); loads.Clear(); pending.Clear();
             building = 0; assetBuild = false;
             Time.Reset(); Input.Clear(); Resources.Clear(); PlayerPrefs.Reload();

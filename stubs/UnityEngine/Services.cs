@@ -54,6 +54,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { None, Escape, Space, Return }
+    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Input
     {
@@ -286,7 +287,7 @@ namespace UnityEngine
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
     }
-    public class Animator : Behaviour { public float speed = 1f; }
+    public class Animator : Behaviour { public float speed = 1f; public string playing; public void Play(string stateName, int layer, float normalizedTime) { playing = stateName; } }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
@@ -327,5 +328,36 @@ namespace UnityEngine.SceneManagement
             Debug.Log("Scene: " + sceneName);
             Engine.Build(build);
         }
+    }
+}
+
+namespace UnityEngine
+{
+    public class AnimationState
+    {
+        public string name;
+        public float speed = 1f, time, length = 1f;
+    }
+
+    /// <summary>Keeps which clip plays and at what speed; nothing is animated.</summary>
+    public class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        public string playing;
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState state;
+                if (!states.TryGetValue(name, out state)) states[name] = state = new AnimationState { name = name };
+                return state;
+            }
+        }
+        public bool Play(string name) { playing = name; return true; }
+        public void CrossFade(string name, float fadeLength) { playing = name; }
+        public void Blend(string name, float targetWeight, float fadeLength) { playing = name; }
+        public bool IsPlaying(string name) { return playing == name; }
+        public void Stop() { playing = null; }
+        public void Stop(string name) { if (playing == name) playing = null; }
     }
 }

@@ -1,0 +1,291 @@
+using System.Collections;
+using Assets.Scripts.Util;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The map scene's controller: starts the stage for the current play mode, keeps the score, the
+/// enemy count and the boss HP on screen, and ends the run with its result (clear, game over, the
+/// mini game's clock or the multiplayer match).
+/// </summary>
+public class InGameController : MonoBehaviour
+{
+    public StageController stageController;
+    public PlayerController playerController;
+    public MiniGameTopViewContainer miniGameTopViewContainer;
+    public MultiTopViewContainer multiTopViewContainer;
+    public MultiResultContainer multiResultContainer;
+    public BarricadeDefenseAlarmController barricadeDefenseAlarmController;
+    public GameObject loadingTopPanel;
+    public GameObject tntWarnigAlarmUI;
+    public UILabel scoreLabel;
+    public UILabel enemyCountLabel;
+    public UILabel bossHPLabel;
+
+    public GameObject resultContainer;
+    public GameObject resultSuccessTitle;
+    public GameObject resultFailTitle;
+    public UISprite resultMedalSprite;
+    public UILabel resultScoreLabel;
+    public UILabel resultRewardLabel;
+
+    public int totalScore;
+    private bool isEndGame;
+
+    void Start()
+    {
+        // Started straight from the map scene, as in the editor: the data and profile load here.
+        if (!Prefs.init)
+        {
+            Prefs.Initialize();
+            LocalStringDatabase.Initialize(Common.GetSystemLanguage());
+            GameDataBase.GetInstance().LoadData();
+            Common.mainUserInfo = new UserInfo();
+            Common.mainUserInfo.LoadData();
+        }
+        if (Common.nowStageData == null)
+            Common.nowStageData = GameDataBase.GetInstance().GetStageData(0);
+
+        GameManager.Instance.SetTotalUserCurrentSurvivorsData();
+        totalScore = 0;
+        isEndGame = false;
+        scoreLabel.text = "0";
+        tntWarnigAlarmUI.SetActive(false);
+        resultContainer.SetActive(false);
+        multiResultContainer.gameObject.SetActive(false);
+        UpdateEnemyCount(Common.nowStageData.zombieCount, Common.nowStageData.zombieCount);
+
+        GamePlayMode mode = GameManager.Instance.gamePlayMode;
+        miniGameTopViewContainer.gameObject.SetActive(mode == GamePlayMode.Mini);
+        multiTopViewContainer.gameObject.SetActive(mode == GamePlayMode.Multi);
+
+        stageController.Init(Common.nowStageData);
+        if (mode == GamePlayMode.Mini)
+        {
+            miniGameTopViewContainer.Init(EndMiniGame);
+            miniGameTopViewContainer.StartTimmer();
+        }
+        else if (mode == GamePlayMode.Multi)
+        {
+            multiTopViewContainer.Init(EndMulti);
+            multiTopViewContainer.StartTimmer();
+            MultiAIManager.Instance.aiBossShotTime = 0f;
+            NetworkManager.Instance.SendLoadingCompelte();
+        }
+        stageController.GameStart();
+    }
+
+    void FixedUpdate()
+    {
+        // The computer rival shoots the boss on its own clock while the match runs.
+        if (GameManager.Instance.gamePlayMode == GamePlayMode.Multi && MultiAIManager.Instance.isMultiAIStart
+            && multiTopViewContainer.isStartTimmer && !isEndGame)
+        {
+            MultiAIManager.Instance.aiBossShotTime += Time.deltaTime;
+            if (MultiAIManager.Instance.aiBossShotTime >= GameDataBase.GetInstance().multi_AI_ShotDelayTime)
+            {
+                MultiAIManager.Instance.aiBossShotTime = 0f;
+                MultiAIManager.Instance.AIBossShot();
+            }
+        }
+    }
+
+    public void UpdateScore(int score, bool isHeadShot, ZombieType zombieType, bool isSurvivorShot)
+    {
+        totalScore += score;
+        scoreLabel.text = totalScore.FormatComma();
+        if (zombieType != ZombieType.Zombie_Boss)
+            Common.mainUserInfo.achievementFirstKill = true;
+
+        if (GameManager.Instance.gamePlayMode == GamePlayMode.Multi)
+        {
+            multiTopViewContainer.UpdatePlayerScore(NetworkManager.Instance.myPlayer.DisplayName, totalScore);
+            Packet_PlayerScore packet = new Packet_PlayerScore();
+            packet.header = PacketHeader.PlayerScore.ToString();
+            packet.displayPlayerId = NetworkManager.Instance.myPlayer.DisplayName;
+            packet.playerScore = totalScore;
+            NetworkManager.Instance.SendPacket<Packet_PlayerScore>(packet);
+        }
+    }
+
+    public void UpdateEnemyCount(int liveCount, int totalCount)
+    {
+        enemyCountLabel.text = liveCount + "/" + totalCount;
+    }
+
+    public void UpdateBossHP(int hp, int maxHp)
+    {
+        bossHPLabel.text = hp + "/" + maxHp;
+    }
+
+    public void OnTntWarringlarmUI(bool isShow)
+    {
+        tntWarnigAlarmUI.SetActive(isShow);
+        if (isShow)
+            StartCoroutine(barricadeDefenseAlarmController.StartAlarm());
+    }
+
+    /// <summary>
+    /// Every zombie is gone with HP left: the medal the score reaches, its gold, and the next stage.
+    /// </summary>
+    public void GameClear()
+    {
+        if (GameManager.Instance.gamePlayMode == GamePlayMode.Mini)
+        {
+            EndMiniGame();
+            return;
+        }
+        if (isEndGame)
+            return;
+        isEndGame = true;
+
+        StageData stageData = Common.nowStageData;
+        MedalType medal = MedalType.Size;
+        int rewardGold = 0;
+        if (totalScore >= stageData.score2)
+        {
+            medal = MedalType.Mark_GoldSkull;
+            rewardGold = stageData.rewardGold2;
+        }
+        else if (totalScore >= stageData.score1)
+        {
+            medal = MedalType.Mark_SilverSkull;
+            rewardGold = stageData.rewardGold1;
+        }
+        else if (totalScore >= stageData.score0)
+        {
+            medal = MedalType.Mark_BronzeSkull;
+            rewardGold = stageData.rewardGold0;
+        }
+
+        UserInfo userInfo = Common.mainUserInfo;
+        int stageIndex = stageData.index;
+        MedalType savedMedal = userInfo.currentMedalTypes[stageIndex];
+        if (medal != MedalType.Size && (savedMedal == MedalType.Size || medal > savedMedal))
+            userInfo.currentMedalTypes[stageIndex] = medal;
+        if (stageIndex == userInfo.currentStageIndex && stageIndex < GameDataBase.GetInstance().stageDatase.Count - 1)
+            userInfo.currentStageIndex = stageIndex + 1;
+        if (stageIndex == 0)
+            userInfo.isClearStageTuto = true;
+
+        userInfo.SetUserGold(rewardGold, "StageClearRewardGold");
+        SocialManager.Instance.UpdateAchievementDatas();
+        SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);
+        SoundManager.Instance.PlaySFX("std_clearstage");
+        ShowResult(true, medal, rewardGold);
+
+        if (stageIndex == GameDataBase.GetInstance().showReviewPopupStageClearIndex)
+        {
+            Prefs.SetInt(PrefsKeys.ReviewPopupShowCount, Prefs.GetInt(PrefsKeys.ReviewPopupShowCount, 0) + 1);
+            PopupDialogController.Create(StringDatabase.GetString("UI_ReviewTitle"), StringDatabase.GetString("UI_ReviewDesc"),
+                PopupType.MB_OKCancle, gameObject, "OnReview");
+        }
+    }
+
+    public void OnReview()
+    {
+        Application.OpenURL(GameDataBase.GetInstance().marketUrl);
+    }
+
+    /// <summary>
+    /// HP ran out: the stage's fail gold; in endless mode the best score is kept.
+    /// </summary>
+    public void GameOver()
+    {
+        if (isEndGame)
+            return;
+        isEndGame = true;
+
+        UserInfo userInfo = Common.mainUserInfo;
+        int rewardGold = GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti ? 0 : (int)Common.nowStageData.failRewardGold;
+        if (GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti && totalScore > userInfo.infinitiModeBestScore)
+            userInfo.infinitiModeBestScore = totalScore;
+
+        userInfo.SetUserGold(rewardGold, "StageFailRewardGold");
+        SocialManager.Instance.UpdateAchievementDatas();
+        SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);
+        SoundManager.Instance.PlaySFX("std_failstage");
+        ShowResult(false, MedalType.Size, rewardGold);
+    }
+
+    /// <summary>
+    /// The mini game's clock ran out: the zombies are cleared and the result shows.
+    /// </summary>
+    public void EndMiniGame()
+    {
+        if (isEndGame)
+            return;
+        isEndGame = true;
+
+        miniGameTopViewContainer.PauseTimmer();
+        stageController.DestroyMiniGame();
+        Common.mainUserInfo.SaveData();
+        SoundManager.Instance.PlaySFX("std_clearstage");
+        ShowResult(true, MedalType.Size, 0);
+    }
+
+    private void ShowResult(bool isSuccess, MedalType medal, int rewardGold)
+    {
+        tntWarnigAlarmUI.SetActive(false);
+        resultSuccessTitle.SetActive(isSuccess);
+        resultFailTitle.SetActive(!isSuccess);
+        resultMedalSprite.gameObject.SetActive(medal != MedalType.Size);
+        resultMedalSprite.spriteName = medal.ToString();
+        resultScoreLabel.text = totalScore.FormatComma();
+        resultRewardLabel.text = rewardGold.FormatComma();
+        resultContainer.SetActive(true);
+    }
+
+    /// <summary>
+    /// The result's button: back to the lobby.
+    /// </summary>
+    public void OnClickResultOK()
+    {
+        loadingTopPanel.SetActive(true);
+        StartCoroutine(GoLobby());
+    }
+
+    private IEnumerator GoLobby()
+    {
+        AsyncOperation asyncSceneOper = SceneManager.LoadSceneAsync("Lobby", LoadSceneMode.Single);
+        while (!asyncSceneOper.isDone)
+            yield return null;
+    }
+
+    public void SendHitBoss(int damage, int bossHP)
+    {
+        Packet_HitBoss packet = new Packet_HitBoss();
+        packet.header = PacketHeader.HitBoss.ToString();
+        packet.displayPlayerId = NetworkManager.Instance.myPlayer.DisplayName;
+        packet.damege = damage;
+        packet.bossHP = bossHP;
+        NetworkManager.Instance.SendPacket<Packet_HitBoss>(packet);
+    }
+
+    public void SendEndGame(bool isSuccess)
+    {
+        NetworkManager.Instance.isPlayerEndGame[0] = true;
+        Packet_EndGame packet = new Packet_EndGame();
+        packet.header = PacketHeader.EndGame.ToString();
+        packet.displayPlayerId = NetworkManager.Instance.myPlayer.DisplayName;
+        packet.isSuccess = isSuccess;
+        NetworkManager.Instance.SendPacket<Packet_EndGame>(packet);
+    }
+
+    /// <summary>
+    /// The match is over: the clock and the boss stop and the result shows; a play is counted.
+    /// </summary>
+    public void EndMulti(bool isSuccess, bool isDisconnected = false)
+    {
+        if (isEndGame)
+            return;
+        isEndGame = true;
+
+        multiTopViewContainer.PauseTimmer();
+        stageController.DestroyBoss();
+        multiResultContainer.SetResult(isSuccess);
+        Common.mainUserInfo.multiPlayCount += 1;
+        Common.mainUserInfo.SaveData();
+        SocialManager.Instance.UpdateLeaderBoard(GamePlayMode.Multi);
+    }
+}
