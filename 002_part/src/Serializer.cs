@@ -23,7 +23,7 @@ public static class Serializer
 
     static object Convert(object value, Type from, Type to)
     {
-        MethodInfo cast = from.GetMethods(BindingFlags.Public | BindingFlags.Static)
+        MethodInfo cast = from.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(to.GetMethods(BindingFlags.Public | BindingFlags.Static))
             .First(m => m.Name == "op_Implicit" && m.ReturnType == to && m.GetParameters()[0].ParameterType == from);
         return cast.Invoke(null, new[] { value });
     }

@@ -107,7 +107,7 @@ namespace UnityEngine
         static string loadedFrom;
         static string File { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
-        internal static void Reload() { values = null; }
+        public static void Reload() { values = null; }
         static Dictionary<string, string> Values()
         {
             if (values == null || loadedFrom != File)
