@@ -13,7 +13,6 @@ public class StagePointContainer : MonoBehaviour
     public void SetStagePoint(StageData stageData, bool isLock, MedalType medalType)
     {
         this.stageData = stageData;
-        gameObject.name = "StagePoint_" + (int)stageData.index;
         RefrashStagePoint(isLock, medalType);
     }
 

@@ -9,6 +9,7 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
+        static MobileAds() { Engine.Resetting += () => { noFill = false; closeEarly = false; RewardBasedVideoAd.Instance = new RewardBasedVideoAd(); }; }
         /// <summary>No ad to fill: every load fails.</summary>
         public static bool noFill;
         /// <summary>The player closes a rewarded video before its end.</summary>
@@ -55,7 +56,7 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd : Ad
     {
-        public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+        public static RewardBasedVideoAd Instance { get; internal set; } = new RewardBasedVideoAd();
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
 

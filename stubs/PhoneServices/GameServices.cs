@@ -39,6 +39,11 @@ public class UM_Result { public bool IsSucceeded; public bool IsFailed { get { r
 
 public class UM_GameServiceManager : SA.Common.Pattern.Singleton<UM_GameServiceManager>
 {
+    static UM_GameServiceManager()
+    {
+        Engine.Resetting += () => { OnPlayerConnected = delegate { }; OnPlayerDisconnected = delegate { }; ActionAchievementsInfoLoaded = delegate { }; };
+    }
+
     public static Action OnPlayerConnected = delegate { };
     public static Action OnPlayerDisconnected = delegate { };
     public static Action<UM_Result> ActionAchievementsInfoLoaded = delegate { };
@@ -80,6 +85,8 @@ public class UM_LocaleInfo { public string CountryCode = ""; }
 
 public class UM_Location : SA.Common.Pattern.Singleton<UM_Location>
 {
+    static UM_Location() { Engine.Resetting += () => OnLocaleLoaded = delegate { }; }
+
     public static Action<UM_LocaleInfo> OnLocaleLoaded = delegate { };
 
     /// <summary>The device locale's country, delivered on the next frame.</summary>
@@ -205,6 +212,16 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 
 public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
 {
+    static GooglePlayRTM()
+    {
+        Engine.Resetting += () =>
+        {
+            ActionDataRecieved = delegate { }; ActionRoomCreated = delegate { }; ActionRoomConnected = delegate { };
+            ActionJoinedRoom = delegate { }; ActionLeftRoom = delegate { }; ActionPeersConnected = delegate { };
+            ActionPeersDisconnected = delegate { }; ActionRoomUpdated = delegate { }; ActionRoomAutomatching = delegate { };
+        };
+    }
+
     public static Action<GP_RTM_Network_Package> ActionDataRecieved = delegate { };
     public static Action<GP_GamesStatusCodes> ActionRoomCreated = delegate { };
     public static Action<GP_GamesStatusCodes> ActionRoomConnected = delegate { };

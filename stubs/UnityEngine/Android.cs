@@ -37,6 +37,7 @@ namespace UnityEngine
     /// <summary>The billing plug-in's side of a purchase; a test may make the next purchase pay.</summary>
     public static class Billing
     {
+        static Billing() { Engine.Resetting += () => { listener = ""; items = new string[0]; payNext = false; }; }
         internal static string listener = "";
         internal static string[] items = new string[0];
         internal static bool payNext;

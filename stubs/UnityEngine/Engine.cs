@@ -91,9 +91,14 @@ namespace UnityEngine
 
         class Invocation { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
+        /// <summary>Stand-ins with state of their own forget it here too.</summary>
+        public static event Action Resetting;
+
         /// <summary>Forgets every object and restarts the clock: a fresh start of the game.</summary>
         public static void Reset()
         {
+            if (Resetting != null) Resetting();
+            Application.lastOpenedURL = null;
             foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); destroyQueue.Clear(); invokes.Clear(); later.Clear(); inside.Clear(); loads.Clear(); pending.Clear();
             building = 0; assetBuild = false;
@@ -181,6 +186,12 @@ namespace UnityEngine
                 else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                 else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
             }
+        }
+
+        /// <summary>Gives scene content under a component its placeholders now, so that the scene setup can adjust them.</summary>
+        public static void Fill(Component root)
+        {
+            Build(() => { foreach (Component c in root.GetComponentsInChildren<Component>(true)) FillContent(c); });
         }
 
         // Scene and prefab content: each empty reference the editor would have set gets a blank placeholder.
