@@ -30,6 +30,7 @@ public class InGameController : MonoBehaviour
     public UILabel resultRewardLabel;
 
     public int totalScore;
+    public float resultDelay = 1f;
     private bool isEndGame;
 
     void Start()
@@ -138,7 +139,15 @@ public class InGameController : MonoBehaviour
         if (isEndGame)
             return;
         isEndGame = true;
+        StartCoroutine(StageClear());
+    }
 
+    /// <summary>
+    /// The result waits for the last zombie's fall, so that the shot that killed it scores.
+    /// </summary>
+    private IEnumerator StageClear()
+    {
+        yield return new WaitForSeconds(resultDelay);
         StageData stageData = Common.nowStageData;
         MedalType medal = MedalType.Size;
         int rewardGold = 0;
@@ -195,7 +204,12 @@ public class InGameController : MonoBehaviour
         if (isEndGame)
             return;
         isEndGame = true;
+        StartCoroutine(StageOver());
+    }
 
+    private IEnumerator StageOver()
+    {
+        yield return new WaitForSeconds(resultDelay);
         UserInfo userInfo = Common.mainUserInfo;
         int rewardGold = GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti ? 0 : (int)Common.nowStageData.failRewardGold;
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti && totalScore > userInfo.infinitiModeBestScore)

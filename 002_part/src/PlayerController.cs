@@ -21,6 +21,9 @@ public class PlayerController : MonoBehaviour
         hpLabel.text = ((int)currentHp).ToString();
         if (addHp < 0)
             Common.mainUserInfo.achievementFirstDamage = true;
+        // Endless waves never run out, so the run ends when the HP does.
+        if (currentHp <= 0 && GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti)
+            Common.InGameController.GameOver();
 
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Multi)
         {

@@ -90,7 +90,16 @@ public class UIScrollView : MonoBehaviour
     public Vector2 dragAmount;
 
     public void ResetPosition() { dragAmount = Vector2.zero; transform.localPosition = Vector3.zero; }
-    public void SetDragAmount(float x, float y, bool updateScrollbars) { dragAmount = new Vector2(x, y); }
+    /// <summary>Scrolls to a share of the content's width: 0 shows its first child, 1 its last.</summary>
+    public void SetDragAmount(float x, float y, bool updateScrollbars)
+    {
+        dragAmount = new Vector2(x, y);
+        float width = 0;
+        foreach (Transform child in transform) width = Mathf.Max(width, child.localPosition.x);
+        transform.localPosition = new Vector3(-x * width, transform.localPosition.y, 0);
+        SpringPanel spring = GetComponent<SpringPanel>();
+        if (spring != null) spring.target = transform.localPosition;
+    }
 }
 
 /// <summary>Moves its object to the target; the game reads and sets the target to page.</summary>

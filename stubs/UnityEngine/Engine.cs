@@ -478,6 +478,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live())
                 if (mb.live && !mb.started) { mb.started = true; Call(mb, "Start", null); }
             Each("FixedUpdate");
+            Triggers();
             Each("Update");
             foreach (Invocation i in invokes.Where(i => i.time <= Time.time + 1e-4f).ToList())
             {
@@ -485,7 +486,6 @@ namespace UnityEngine
                 if (!i.target.destroyed) Call(i.target, i.method, null);
             }
             Resume(false);
-            Triggers();
             Each("LateUpdate");
             Resume(true);
             foreach (Tuple<Object, float> d in destroyQueue.Where(d => d.Item2 <= Time.time + 1e-4f).ToList())

@@ -274,7 +274,14 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
     }
-    public class Renderer : Component { public bool enabled = true; public Material material = new Material(); public Material[] materials = new Material[0]; }
+    public class Renderer : Component
+    {
+        Material[] instances;
+        public bool enabled = true;
+        /// <summary>The renderer's own copies of its materials, made when first asked for.</summary>
+        public Material[] materials { get { return instances ?? (instances = new[] { new Material() }); } set { instances = value; } }
+        public Material material { get { return materials[0]; } set { materials[0] = value; } }
+    }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
     public class AudioSource : Behaviour

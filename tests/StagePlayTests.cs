@@ -1,0 +1,199 @@
+using System.Linq;
+using UnityEngine;
+
+public class StagePlayTests
+{
+    static ZombieMoveController[] Zombies()
+    {
+        return Object.FindObjectsOfType<ZombieMoveController>().Where(z => !z.isDie).ToArray();
+    }
+
+    /// <summary>Plays on, shooting each zombie that comes within `range` of the barricade in the head.</summary>
+    static void PlayShooting(float seconds, float range)
+    {
+        for (int frame = 0; frame < seconds / Engine.FrameTime; frame++)
+        {
+            Engine.Step();
+            foreach (ZombieMoveController zombie in Zombies().Where(z => z.transform.position.z < range))
+            {
+                zombie.HitBullet(zombie.hp);
+                zombie.OnHitScore(zombie.headShotScore, true);
+            }
+        }
+    }
+
+    static InGameController StartStage(int stageIndex, int hp = 100)
+    {
+        Game.ToLobby();
+        Common.mainUserInfo.currentStageIndex = stageIndex;
+        Common.mainUserInfo.currentHP = hp;
+        Game.Tap("Lobby/battleViewContainer", "OnClickStage");
+        Game.Tap("Lobby/stageViewContainer", "OnQuickStartStage");
+        Game.Tap("Lobby/stageViewContainer", "OnStartStage");
+        Engine.Run(1.2f);
+        return Common.InGameController;
+    }
+
+    [Fact]
+    public void ClearingAStageGivesMedalGoldAndTheNextStage()
+    {
+        InGameController game = StartStage(1);
+        Assert.Equal("Map_1", UnityEngine.SceneManagement.SceneManager.activeScene);
+        Assert.Equal("4/4", game.enemyCountLabel.text);
+        bool alarm = false;
+        while (game.playerController.currentHp == 100)
+        {
+            Engine.Step();
+            alarm |= game.tntWarnigAlarmUI.activeSelf;
+        }
+        Assert.True(alarm);
+        Assert.Equal("90", game.playerController.hpLabel.text);
+        PlayShooting(20f, 150f);
+        Assert.True(game.resultContainer.activeSelf);
+        Assert.Equal("Mark_SilverSkull", game.resultMedalSprite.spriteName);
+        Assert.Equal(2, (int)Common.mainUserInfo.currentStageIndex);
+        Assert.Equal(MedalType.Mark_SilverSkull, Common.mainUserInfo.currentMedalTypes[1]);
+        Assert.Equal(240, (int)Common.mainUserInfo.gold);
+
+        Game.Tap("InGameController", "OnClickResultOK");
+        Engine.Run(0.5f);
+        Assert.Equal("240", Game.Text("Lobby/goldLabel"));
+        Game.Tap("Lobby/battleViewContainer", "OnClickStage");
+        Assert.Equal("3", Game.Text("Lobby/stageViewContainer/scrollView/0/2/stageNumberLabel"));
+    }
+
+    [Fact]
+    public void RunningOutOfHpFailsWithTheFailGold()
+    {
+        InGameController game = StartStage(1, 20);
+        Engine.Run(40f);
+        Assert.True(game.resultContainer.activeSelf);
+        Assert.True(game.resultFailTitle.activeSelf);
+        Assert.Equal("0", game.playerController.hpLabel.text);
+        Assert.Equal(25, (int)Common.mainUserInfo.gold);
+        Assert.Equal(1, (int)Common.mainUserInfo.currentStageIndex);
+        Assert.Equal(MedalType.Size, Common.mainUserInfo.currentMedalTypes[1]);
+    }
+
+    [Fact]
+    public void TntKillsTheZombiesInItsLanes()
+    {
+        InGameController game = StartStage(3);
+        Engine.Run(13f);
+        Game.Tap("Stage/TntBombController", "TntBomb");
+        Engine.Run(9.5f);
+        Assert.Equal(100, (int)game.playerController.currentHp);
+        Assert.True(game.totalScore > 0);
+        Assert.False(game.stageController.tntBombController.isBomb);
+    }
+
+    [Fact]
+    public void ZombieKindsReviveExplodeAndObeyGimmicks()
+    {
+        InGameController game = StartStage(10);
+        Engine.Run(0.1f);
+        StageController stage = game.stageController;
+        stage.isStart = false;
+        ZombieMoveController Spawn(string prefab, int path)
+        {
+            GameObject go = Object.Instantiate(Resources.Load("Prefabs/Zombie/" + prefab), Vector3.zero, Quaternion.identity, stage.walkers.transform) as GameObject;
+            ZombieMoveController zombie = go.GetComponent<ZombieMoveController>();
+            zombie.pathContainer = stage.zombieMovePath[path];
+            zombie.zombieType = EnumUtilParse(prefab);
+            zombie.OnStart();
+            zombie.StartMove();
+            return zombie;
+        }
+
+        ZombieMoveController walker = Spawn("Zombie_0", 0);
+        Engine.Step();
+        walker.HitBullet(30);
+        Assert.Equal(Color.red, walker.zombieObject.GetComponent<SkinnedMeshRenderer>().materials[0].color);
+        Engine.Run(0.2f);
+        Assert.Equal(Color.white, walker.zombieObject.GetComponent<SkinnedMeshRenderer>().materials[0].color);
+        Assert.False(walker.isDie);
+
+        ZombieMoveController revival = Spawn("Zombie_Revival", 1);
+        Engine.Step();
+        revival.HitBullet(100);
+        Assert.True(revival.isRevival);
+        Engine.Run(4f);
+        Assert.False(revival.isDie);
+        Assert.Equal(50f, revival.hp);
+        float z = revival.transform.position.z;
+        Engine.Run(1f);
+        Assert.Equal(30f, z - revival.transform.position.z, 0);
+        revival.HitBullet(50);
+        Assert.True(revival.isDie);
+
+        ZombieMoveController bomb = Spawn("Zombie_Bomb", 0);
+        ZombieMoveController neighbour = Spawn("Zombie_0", 0);
+        Engine.Step();
+        neighbour.Pause();
+        bomb.HitBullet(100);
+        Engine.Run(4f);
+        Assert.Equal(50f, neighbour.hp);
+
+        stage.mapGimmickController[1].OnHitGimmick();
+        ZombieMoveController stopped = Spawn("Zombie_0", 1);
+        stopped.transform.position = new Vector3(0, 0, 160);
+        Engine.Run(0.1f);
+        stage.mapGimmickController[1].mapGimmickObject.gameObject.SetActive(true);
+        Engine.Step();
+        z = stopped.transform.position.z;
+        Engine.Run(1f);
+        Assert.Equal(z, stopped.transform.position.z);
+    }
+
+    static ZombieType EnumUtilParse(string prefab) { return Assets.Scripts.Util.EnumUtil<ZombieType>.Parse(prefab); }
+
+    [Fact]
+    public void TutorialWaitsForThePlayer()
+    {
+        Game.Start("Map_1");
+        Engine.Run(5f);
+        StageController stage = Common.InGameController.stageController;
+        Assert.True(stage.isTutorial);
+        Assert.Equal(new[] { ZombieType.Zombie_Tutorial }, Zombies().Select(z => z.zombieType));
+        Assert.Null(Game.Find("Stage/BombGimmick"));
+        Game.Tap("Stage", "isStageTutorialClear");
+        Engine.Run(3f);
+        Assert.NotNull(Game.Find("Stage/BombGimmick"));
+        Assert.Contains(ZombieType.Zombie_0, Zombies().Select(z => z.zombieType));
+    }
+
+    [Fact]
+    public void MiniGameRunsOnItsClock()
+    {
+        Game.ToLobby();
+        Game.Tap("Lobby/battleViewContainer", "OnClickMiniGame");
+        Engine.Run(1.2f);
+        InGameController game = Common.InGameController;
+        Assert.Equal("Map_Mini", UnityEngine.SceneManagement.SceneManager.activeScene);
+        Assert.Equal("59", game.miniGameTopViewContainer.timmerLabel.text);
+        Engine.Run(40f);
+        Assert.Equal("19", game.miniGameTopViewContainer.timmerLabel.text);
+        Assert.Equal(Color.red, game.miniGameTopViewContainer.timmerLabel.color);
+        Assert.Equal(100, (int)game.playerController.currentHp);
+        Engine.Run(20f);
+        Assert.True(game.resultContainer.activeSelf);
+        Engine.Step();
+        Assert.Empty(Zombies());
+    }
+
+    [Fact]
+    public void EndlessWavesEndInGameOverKeepingTheBestScore()
+    {
+        Game.ToLobby();
+        Common.mainUserInfo.currentHP = 40;
+        Game.Tap("Lobby/battleViewContainer", "OnClickInfiniti");
+        Engine.Run(1.2f);
+        InGameController game = Common.InGameController;
+        PlayShooting(12f, 120f);
+        Engine.Run(60f);
+        Assert.True(game.resultContainer.activeSelf);
+        Assert.True(game.resultFailTitle.activeSelf);
+        Assert.True(game.totalScore > 0);
+        Assert.Equal(game.totalScore, (int)Common.mainUserInfo.infinitiModeBestScore);
+    }
+}
