@@ -79,6 +79,7 @@ namespace Host
             game.resultScoreLabel = Add<UILabel>(game.resultContainer.transform, "resultScoreLabel");
             game.resultRewardLabel = Add<UILabel>(game.resultContainer.transform, "resultRewardLabel");
             game.multiResultContainer = Add<MultiResultContainer>(game, "multiResultContainer", false);
+            game.multiTopViewContainer = Add<MultiTopViewContainer>(game, "multiTopViewContainer", false);
             game.multiResultContainer.playerRankingObj = Children(Child(game.multiResultContainer, "playerRankingObj").transform, "Rank_0", "Rank_1", "Rank_2", "Rank_3");
 
             StageController stage = game.stageController = new GameObject("Stage").AddComponent<StageController>();

@@ -197,3 +197,22 @@ public class StagePlayTests
         Assert.Equal(game.totalScore, (int)Common.mainUserInfo.infinitiModeBestScore);
     }
 }
+
+public class SurvivorShotTests
+{
+    [Fact]
+    public void SurvivorsShootZombiesInTheirZones()
+    {
+        Game.ToLobby();
+        Common.mainUserInfo.currentSurvivors[0] = 5;
+        Game.Tap("Lobby/battleViewContainer", "OnClickStage");
+        Game.Tap("Lobby/stageViewContainer", "OnQuickStartStage");
+        Game.Tap("Lobby/stageViewContainer", "OnStartStage");
+        Engine.Run(1.2f);
+        InGameController game = Common.InGameController;
+        Assert.Equal(30f, GameManager.Instance.totalSurvivorsLongPer);
+        GameManager.Instance.totalSurvivorsLongPer = 100;
+        Engine.Run(10f);
+        Assert.True(game.totalScore > 0);
+    }
+}

@@ -297,6 +297,12 @@ public class InGameController : MonoBehaviour
 
         multiTopViewContainer.PauseTimmer();
         stageController.DestroyBoss();
+        StartCoroutine(MultiResult(isSuccess));
+    }
+
+    private IEnumerator MultiResult(bool isSuccess)
+    {
+        yield return new WaitForSeconds(resultDelay);
         multiResultContainer.SetResult(isSuccess);
         Common.mainUserInfo.multiPlayCount += 1;
         Common.mainUserInfo.SaveData();

@@ -252,8 +252,11 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
         });
     }
 
+    /// <summary>Leaving an open room is answered on the next frame; with no room open there is nothing to leave.</summary>
     public void LeaveRoom()
     {
+        if (currentRoom.participants.Count == 0 || currentRoom.status == GP_RTM_RoomStatus.ROOM_STATUS_DELETED)
+            return;
         currentRoom.status = GP_RTM_RoomStatus.ROOM_STATUS_DELETED;
         Engine.Later(() => ActionLeftRoom(new GP_RTM_Result { status = GP_GamesStatusCodes.STATUS_OK }));
     }
@@ -264,7 +267,11 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
     public void SendDataToAll(byte[] data, GP_RTM_PackageType type) { sent.Add(data); }
 
     /// <summary>A package arriving from a peer.</summary>
-    public void Receive(GP_RTM_Network_Package package) { ActionDataRecieved(package); }
+    public void Receive(GP_RTM_Network_Package package)
+    {
+        try { ActionDataRecieved(package); }
+        catch (Exception e) { Debug.LogException(e); }
+    }
 }
 
 public enum GK_PlayerConnectionState { Undefined, Connected, Disconnected }
