@@ -17,6 +17,7 @@ public static class Game
         Common.nowStageData = null;
         Common.userCountryCode = "none";
         NetworkManager.packetEventHandlers.Clear();
+        Random.InitState(1);
         Debug.output = System.Environment.GetEnvironmentVariable("GAME_TEST_LOG") == null ? line => { } : System.Console.WriteLine;
         Host.Scenes.Start(scene);
     }

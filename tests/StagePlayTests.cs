@@ -212,6 +212,7 @@ public class SurvivorShotTests
         InGameController game = Common.InGameController;
         Assert.Equal(30f, GameManager.Instance.totalSurvivorsLongPer);
         GameManager.Instance.totalSurvivorsLongPer = 100;
+        GameManager.Instance.totalSurvivorsMinusTimeLong = 0.5f;
         Engine.Run(10f);
         Assert.True(game.totalScore > 0);
     }
