@@ -143,7 +143,7 @@ public class LobbyShopTests
         Game.Tap("PopupDialog", "OnClickOK");
         Engine.Step();
         items = MainLobbyController._instance.chargeShopContainer.itemGrid.GetComponentsInChildren<ChargeItemContainer>();
-        Assert.Equal(2, items.Length);
+        Assert.Equal(new[] { "$0.99", "$4.99" }, items.Select(i => i.priceInAppLabel.text));
         items[0].OnClickBuyItem();
         Engine.Run(0.1f);
         Assert.Equal("The purchase failed.", Game.Text("PopupDialog/messageLabel"));
@@ -156,7 +156,8 @@ public class LobbyShopTests
         Lobby(stage: 1);
         Game.Tap("Lobby", "SelectedMainLobbyButton", "Lobby/Buttons/Store");
         PackageItemContainer[] items = MainLobbyController._instance.packageShopContainer.itemGrid.GetComponentsInChildren<PackageItemContainer>();
-        Assert.Equal(2, items.Length);
+        Assert.Equal(new[] { "$2.99", "$19.99" }, items.Select(i => i.priceInAppLabel.text));
+        Assert.Equal("Starter package", items[0].packageTitleLabel.text);
         items[0].OnClickBuyItem();
         Engine.Run(0.1f);
         Assert.Equal("The purchase failed.", Game.Text("PopupDialog/messageLabel"));
