@@ -75,7 +75,8 @@ namespace Holoville.HOTween
         {
             readonly Tweener tween;
             public Completion(Tweener tween) { this.tween = tween; }
-            public override bool keepWaiting { get { return !tween.complete && !tween.killed; } }
+            // A tween killed before its end never completes.
+            public override bool keepWaiting { get { return !tween.complete; } }
         }
 
         void Place(Vector3 point)

@@ -72,6 +72,7 @@ namespace UnityEngine
                 case "getNetworkCountryIso": return DeviceSettings.region;
                 case "getLaunchIntentForPackage": return null;
                 case "getInstallerPackageName": return null;
+                case "CheckRecoveryPurchase": return null;
                 case "parse": return new AndroidJavaObject("uri");
                 case "SetEventListenerObjectName": Billing.listener = (string)args[0]; return null;
                 case "Initilaize":
