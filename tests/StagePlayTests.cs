@@ -63,6 +63,17 @@ public class StagePlayTests
     }
 
     [Fact]
+    public void ClearingTheReviewStageAsksForARating()
+    {
+        InGameController game = StartStage(2);
+        PlayShooting(30f, 150f);
+        Assert.True(game.resultContainer.activeSelf);
+        Assert.Equal(1, Prefs.GetInt(PrefsKeys.ReviewPopupShowCount, 0));
+        Game.Tap("PopupDialog", "OnClickOK");
+        Assert.Equal(GameDataBase.GetInstance().marketUrl, Application.lastOpenedURL);
+    }
+
+    [Fact]
     public void RunningOutOfHpFailsWithTheFailGold()
     {
         InGameController game = StartStage(1, 20);
