@@ -8,9 +8,9 @@ using UnityEngine;
 
 namespace Holoville.HOTween
 {
-    public enum EaseType { Linear, EaseInSine, EaseOutSine, EaseInOutSine }
-    public enum PathType { Linear, Curved }
-    public enum Axis { None = 0, X = 2, Y = 4, Z = 8 }
+    public enum EaseType { Linear }
+    public enum PathType { Curved }
+    public enum Axis { None }
 
     public class TweenParms
     {

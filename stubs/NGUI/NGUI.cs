@@ -116,11 +116,8 @@ public class SpringPanel : MonoBehaviour
 
 public class UICenterOnChild : MonoBehaviour
 {
-    public Transform centeredObject;
-
     public void CenterOn(Transform child)
     {
-        centeredObject = child;
         SpringPanel spring = GetComponent<SpringPanel>();
         spring.target = -child.localPosition;
         spring.enabled = true;
@@ -132,8 +129,6 @@ public class EventDelegate
     public class Parameter
     {
         public object obj;
-        public Parameter() { }
-        public Parameter(object obj) { this.obj = obj; }
     }
 
     public MonoBehaviour target;

@@ -31,7 +31,7 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize Banner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Top }
 
     public abstract class Ad
     {

@@ -30,12 +30,12 @@ namespace SA.Common.Pattern
 
 namespace SA.Common.Models
 {
-    public class Error { public int Code; public string Message = ""; }
+    public class Error { public string Message = ""; }
 }
 
 public enum UM_ConnectionState { UNDEFINED, CONNECTING, CONNECTED, DISCONNECTED }
 
-public class UM_Result { public bool IsSucceeded; public bool IsFailed { get { return !IsSucceeded; } } }
+public class UM_Result { public bool IsSucceeded; }
 
 public class UM_GameServiceManager : SA.Common.Pattern.Singleton<UM_GameServiceManager>
 {
@@ -98,7 +98,7 @@ public class UM_Location : SA.Common.Pattern.Singleton<UM_Location>
 
 public enum UM_InAppType { CONSUMABLE, NON_CONSUMABLE }
 public enum ISN_InAppType { CONSUMABLE, NON_CONSUMABLE }
-public enum ISN_InAppPriceTier { Price_NONE, Price_Tier1 }
+public enum ISN_InAppPriceTier { Price_NONE }
 
 public class UM_InAppProduct
 {
@@ -143,11 +143,11 @@ public static class ISN_Logger
 }
 
 // Real-time multiplayer.
-public enum GP_GamesStatusCodes { STATUS_OK = 0, STATUS_INTERNAL_ERROR = 1, STATUS_NETWORK_ERROR_OPERATION_FAILED = 6 }
-public enum GP_RTM_RoomStatus { ROOM_VARIANT_DEFAULT = -1, ROOM_STATUS_INVITING = 0, ROOM_STATUS_AUTO_MATCHING = 1, ROOM_STATUS_CONNECTING = 2, ROOM_STATUS_ACTIVE = 3, ROOM_STATUS_DELETED = 4 }
-public enum GP_RTM_PackageType { RELIABLE, UNRELIABLE }
+public enum GP_GamesStatusCodes { STATUS_OK }
+public enum GP_RTM_RoomStatus { ROOM_VARIANT_DEFAULT, ROOM_STATUS_AUTO_MATCHING, ROOM_STATUS_ACTIVE, ROOM_STATUS_DELETED }
+public enum GP_RTM_PackageType { RELIABLE }
 
-public class GP_RTM_Result { public GP_GamesStatusCodes status; public string roomId = ""; }
+public class GP_RTM_Result { public GP_GamesStatusCodes status; }
 
 public class GP_RTM_Network_Package
 {
@@ -158,14 +158,13 @@ public class GP_RTM_Network_Package
 
 public class GP_Participant
 {
-    public string id, playerId, DisplayName, status, hiResImageUrl, iconImageUrl;
+    public string id, playerId, DisplayName;
     public Texture2D BigPhoto, SmallPhoto;
     public event Action<Texture2D> BigPhotoLoaded = delegate { };
 
     public GP_Participant(string id, string playerId, string status, string hiResImageUrl, string iconImageUrl, string displayName)
     {
-        this.id = id; this.playerId = playerId; this.status = status;
-        this.hiResImageUrl = hiResImageUrl; this.iconImageUrl = iconImageUrl; DisplayName = displayName;
+        this.id = id; this.playerId = playerId; DisplayName = displayName;
     }
 
     public void LoadBigPhoto()
@@ -275,12 +274,12 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
 }
 
 public enum GK_PlayerConnectionState { Undefined, Connected, Disconnected }
-public enum GK_MatchType { PeerToPeer, Hosted, TurnBased }
-public class GK_Player { public string PlayerId = "", DisplayName = ""; public Texture2D BigPhoto; }
-public class GK_Invite { public string Id = ""; }
-public class GK_RTM_Match { public List<GK_Player> Players = new List<GK_Player>(); }
-public class GK_RTM_MatchStartedResult { public bool IsSucceeded; public GK_RTM_Match Match; }
-public class GK_UserPhotoLoadResult { public bool IsSucceeded; public Texture2D Photo; }
+public enum GK_MatchType { Hosted }
+public class GK_Player { public string DisplayName = ""; public Texture2D BigPhoto; }
+public class GK_Invite { }
+public class GK_RTM_Match { }
+public class GK_RTM_MatchStartedResult { public bool IsSucceeded; }
+public class GK_UserPhotoLoadResult { public bool IsSucceeded; }
 
 public class GameCenter_RTM : SA.Common.Pattern.Singleton<GameCenter_RTM>
 {

@@ -16,12 +16,10 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
-        internal string method;
         internal bool done;
         internal object wait;
         internal float waitUntil;
         internal int frame = -1;
-        internal bool Runs(IEnumerator e) { return stack.Contains(e); }
 
         internal bool Ready(bool endOfFrame)
         {
@@ -89,7 +87,7 @@ namespace UnityEngine
         static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> methods = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
         internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 
-        class Invocation { public MonoBehaviour target; public string method; public float time; public float repeat; }
+        class Invocation { public MonoBehaviour target; public string method; public float time; }
 
         /// <summary>Stand-ins with state of their own forget it here too.</summary>
         public static event Action Resetting;
@@ -406,7 +404,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (result is IEnumerator && name != "StartCoroutine" && target is MonoBehaviour && (name == "Start" || name == "OnEnable" || name == "Awake"))
+                if (result is IEnumerator && target is MonoBehaviour && (name == "Start" || name == "OnEnable" || name == "Awake"))
                     ((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
                 return result;
             }
@@ -426,9 +424,9 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + name + " has no receiver on " + go.name + "!");
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, method = method };
+            Coroutine c = new Coroutine { owner = owner };
             if (routine == null) { c.done = true; return c; }
             if (!owner.gameObject.activeInHierarchy || owner.destroyed)
             {
@@ -442,12 +440,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void Invoke(MonoBehaviour target, string method, float delay)
         {
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay, repeat = repeat });
+            invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay });
         }
-        internal static void CancelInvoke(MonoBehaviour target, string method) { invokes.RemoveAll(i => i.target == target && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour target, string method) { return invokes.Any(i => i.target == target && i.method == method); }
 
         /// <summary>Runs an action at the start of the next frame (plug-in callbacks arrive this way).</summary>
         public static void Later(Action action) { later.Add(action); }
@@ -482,7 +478,7 @@ namespace UnityEngine
             Each("Update");
             foreach (Invocation i in invokes.Where(i => i.time <= Time.time + 1e-4f).ToList())
             {
-                if (i.repeat >= 0) i.time += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (!i.target.destroyed) Call(i.target, i.method, null);
             }
             Resume(false);

@@ -34,10 +34,7 @@ namespace UnityEngine
         static double now;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float fixedDeltaTime { get { return Engine.FrameTime; } }
         public static float time { get { return (float)now; } }
-        public static float realtimeSinceStartup { get { return frameCount * Engine.FrameTime; } }
         public static int frameCount { get; private set; }
         internal static void Advance(float dt) { frameCount++; deltaTime = dt * timeScale; now += deltaTime; }
         internal static void Reset() { now = 0; frameCount = 0; deltaTime = 0; timeScale = 1f; }
@@ -50,10 +47,9 @@ namespace UnityEngine
         public static void LogWarning(object message) { output("Warning: " + message); }
         public static void LogError(object message) { output("Error: " + message); }
         public static void LogException(Exception e) { output("Exception: " + e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Input
@@ -67,7 +63,6 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android, IPhonePlayer }
 
     public static class Application
     {
@@ -75,7 +70,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { return DeviceSettings.dataPath; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string version { get { return DeviceSettings.version; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static int targetFrameRate { get; set; }
         public static NetworkReachability internetReachability
         {
@@ -125,8 +119,6 @@ namespace UnityEngine
         }
         static string Get(string key) { string v; return Values().TryGetValue(key, out v) ? v : null; }
 
-        public static bool HasKey(string key) { return Get(key) != null; }
-        public static void DeleteKey(string key) { if (Values().Remove(key)) Set("", null); Values().Remove(""); }
         public static void Save() { }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
         public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
@@ -139,21 +131,17 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
     }
 
     public class Texture : Object { public int width, height; }
     public class Texture2D : Texture
     {
         public byte[] data;
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public bool LoadImage(byte[] bytes) { data = bytes; return bytes != null && bytes.Length > 0; }
     }
-    public class Sprite : Object { }
-    public class Material : Object { public Color color = Color.white; public Texture mainTexture; }
+    public class Material : Object { public Color color = Color.white; }
     public class AudioClip : Object { public float length; }
-    public class AnimationClip : Object { public float length; }
+    public class AnimationClip : Object { }
 
     /// <summary>Loads from the game's Resources folder beside the program; the host registers prefab content.</summary>
     public static class Resources
@@ -195,7 +183,6 @@ namespace UnityEngine
             loaded[path] = found;
             return found;
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -257,23 +244,14 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    public enum FontStyle { Normal, Bold }
-
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger = true;
         /// <summary>Triggers are spheres of this radius around the object.</summary>
         public float radius = 0.5f;
     }
-    public class BoxCollider : Collider { }
-    public class SphereCollider : Collider { }
 
-    public class Camera : Behaviour
-    {
-        public float fieldOfView = 60f;
-        public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
-    }
+    public class Camera : Behaviour { }
     public class Renderer : Component
     {
         Material[] instances;
@@ -288,8 +266,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
