@@ -62,7 +62,6 @@ public class SettingContainer : MonoBehaviour
         LocalStringDatabase.Initialize(languageType);
         StringDatabase.Initialize();
         languageLabel.text = languageType.ToString();
-        MainLobbyController._instance.SelectedMainLobbyButton(MainLobbyController._instance.mainLobbyButtons[(int)MainLobbyController._instance.selectedLobbyType]);
         OnCloseLanguageTypeSelect();
     }
 
