@@ -4,8 +4,7 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// A protected pref: the key is stored hashed and the value masked, with a hash that is checked
-/// on reading, so an edited value reads as the default.
+/// A protected pref: the key is stored hashed and the value masked with a pad made from the key.
 /// </summary>
 public static class SecurityPlayerPrefs
 {
@@ -24,17 +23,15 @@ public static class SecurityPlayerPrefs
 
     public static void SetString(string key, string value)
     {
-        string masked = Convert.ToBase64String(Mask(Encoding.UTF8.GetBytes(value), key));
-        PlayerPrefs.SetString(Hash(key), masked + "|" + Hash(masked + key));
+        PlayerPrefs.SetString(Hash(key), Convert.ToBase64String(Mask(Encoding.UTF8.GetBytes(value), key)));
         PlayerPrefs.Save();
     }
 
     public static string GetString(string key, string defaultValue)
     {
         string stored = PlayerPrefs.GetString(Hash(key), string.Empty);
-        int split = stored.LastIndexOf('|');
-        if (split < 0 || Hash(stored.Substring(0, split) + key) != stored.Substring(split + 1))
+        if (stored == string.Empty)
             return defaultValue;
-        return Encoding.UTF8.GetString(Mask(Convert.FromBase64String(stored.Substring(0, split)), key));
+        return Encoding.UTF8.GetString(Mask(Convert.FromBase64String(stored), key));
     }
 }
