@@ -26,6 +26,8 @@ namespace Host
             Zombie("Zombie_Boss", 4f, 3000f, 0f);
             foreach (string effect in new[] { "HeadHitEffect", "BodyHitEffect", "BulletHit_Rock" })
                 Resources.prefabs["Prefabs/Effect/" + effect] = root => root.AddComponent<AutoDeactive>().delayTime = 1.8f;
+            foreach (string effect in new[] { "Zombie_Bomb_Effect", "BossWalkingEffect", "BossDefenceEffect" })
+                Resources.prefabs["Prefabs/Effect/" + effect] = root => root.AddComponent<AutoDestroyObject>().delayTime = 1f;
         }
 
         static GameObject Trigger(Component parent, string name, string tag, Vector3 position, float radius, bool active = true)
@@ -111,6 +113,7 @@ namespace Host
                 Trigger(stage, name == "Map_Mini" ? "MiniGameDeadZone" : "Player", name == "Map_Mini" ? "MiniGameDeadZone" : "Player", new Vector3(x, 0, 0), 2f);
             }
             Engine.Fill(game);
+            Hide(game.loadingTopPanel.transform, game.barricadeDefenseAlarmController);
         }
     }
 }

@@ -102,6 +102,8 @@ namespace Host
             charge.loadingTopPanel = lobby.loadingTopPanel;
 
             Engine.Fill(lobby);
+            Children(Child(lobby.stageViewContainer, "Select").transform, "Pre", "Next");
+            Add<CrossMainBannerController>(lobby.crossBannertopRightAnchor, "CrossMainBanner");
             Children(lobby.settingContainer.languageTypeSelect.transform, Enum.GetNames(typeof(LanguageType)));
             Hide(lobby.stageViewContainer, lobby.battleViewContainer, lobby.settingContainer, lobby.itemShopContainer,
                 lobby.packageShopContainer, lobby.crossPromotionBannerPanel, lobby.stageViewContainer.stageInfoPopup.transform,

@@ -34,5 +34,5 @@ public static class Game
 
     public static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
-    public static void Tap(string path, string method, string arg = null) { Host.Commands.Send(path, method, arg); }
+    public static void Tap(string path, string method, params string[] args) { Host.Commands.Send(path, method, args); }
 }

@@ -111,8 +111,12 @@ public class LobbyServiceTests
         MoreGameContainer popup = UnityEngine.Object.FindObjectOfType<MoreGameContainer>();
         MoreGameItemContainer[] items = popup.itemGrid.GetComponentsInChildren<MoreGameItemContainer>();
         Assert.Equal(12, items.Length);
-        items[0].OnClickItem();
+        const string item = "Lobby/CenterAnchor/MoreGameContainer(Clone)/itemGrid/moreGameItemContainerPrefab(Clone)";
+        Game.Tap(item + "[0]", "OnClickItem");
+        string first = Application.lastOpenedURL;
+        Game.Tap(item + "[1]", "OnClickItem");
         Assert.StartsWith("market://details?id=com.example.game", Application.lastOpenedURL);
+        Assert.NotEqual(first, Application.lastOpenedURL);
         popup.OnClose();
         Engine.Step();
         Assert.Null(UnityEngine.Object.FindObjectOfType<MoreGameContainer>());
@@ -120,6 +124,14 @@ public class LobbyServiceTests
         Game.Tap("Lobby", "OnClickMoreGame");
         Engine.Run(0.1f);
         Assert.StartsWith("http://play.google.com/store/apps/dev", Application.lastOpenedURL);
+
+        using (new Server(("/moregames.json", MoreGames(15))))
+        {
+            Game.Start("Intro");
+            DeviceSettings.online = false;
+            Engine.Run(11f);
+            Assert.Empty(MoreGameManager.Instance.moreGamePackages);
+        }
     }
 
     [Fact]

@@ -52,7 +52,7 @@ public class LobbyShopTests
     [Fact]
     public void WeaponsAreListedEquippedAndBought()
     {
-        Lobby(gold: 1500, stage: 2);
+        Lobby(gold: 500, stage: 2);
         Game.Tap("Lobby", "SelectedMainLobbyButton", "Lobby/Buttons/Weapon");
         WeaponViewContainer view = MainLobbyController._instance.weaponViewContainer;
         WeaponViewItemContainer[] items = view.grid.GetComponentsInChildren<WeaponViewItemContainer>();
@@ -63,8 +63,18 @@ public class LobbyShopTests
         Assert.Equal("Rifle", view.modelViewContainerNameLabel.text);
         Assert.Equal("30", view.weaponClipSizeLabel.text);
 
-        items[2].OnClickItem();
+        Assert.True(Host.Commands.Run("send Lobby/weaponViewContainer OnClickItem 2"));
+        const string grid = "Lobby/weaponViewContainer/grid/WeaponViewItemContainer(Clone)";
+        Game.Tap(grid + "[2]", "OnClickItem");
         Assert.Equal("1,000", Game.Text("Lobby/weaponViewContainer/buyWeaponButton/PriceLabel"));
+        Game.Tap("Lobby/weaponViewContainer", "OnBuyWeaponButton");
+        Assert.Equal("Not enough Gold. Go to the shop?", Game.Text("PopupDialog/messageLabel"));
+        Game.Tap("PopupDialog", "OnClickOK");
+        Assert.NotNull(Game.Find("Lobby/chargeShopContainer/mainButtons/_Gold/Select"));
+
+        Common.mainUserInfo.gold = 1500;
+        Game.Tap("Lobby", "SelectedMainLobbyButton", "Lobby/Buttons/Weapon");
+        Game.Tap(grid + "[2]", "OnClickItem");
         Game.Tap("Lobby/weaponViewContainer", "OnBuyWeaponButton");
         Game.Tap("PopupDialog", "OnClickOK");
         Assert.Equal(500, (int)Common.mainUserInfo.gold);
@@ -78,7 +88,7 @@ public class LobbyShopTests
         Assert.Equal("Carbine", view.currentWeaponNameLabel[1].text);
 
         Common.mainUserInfo.currentStageIndex = 4;
-        view.GetComponentsInChildren<WeaponViewItemContainer>().First(i => i.weaponData.index == 3).OnClickItem();
+        Game.Tap(grid + "[3]", "OnClickItem");
         Game.Tap("Lobby/weaponViewContainer", "OnBuyWeaponButton");
         Assert.Equal("Not enough Dia. Go to the shop?", Game.Text("PopupDialog/messageLabel"));
         Game.Tap("PopupDialog", "OnClickOK");
@@ -98,7 +108,8 @@ public class LobbyShopTests
         SurvivorsViewContainer view = MainLobbyController._instance.survivorsViewContainer;
         SurvivorsViewItemContainer[] items = view.grid.GetComponentsInChildren<SurvivorsViewItemContainer>();
         Assert.Equal(3, items.Length);
-        items.First(i => i.survivorCardData.index == 3).OnClickItem();
+        const string grid = "Lobby/survivorsViewContainer/grid/";
+        Game.Tap(grid + "2", "OnClickItem");
         Assert.Equal(3, (int)Common.mainUserInfo.currentSurvivors[0]);
         Assert.Equal("20 %", view.abilityShooterLabel.text);
         Engine.Run(0.6f);
@@ -109,8 +120,10 @@ public class LobbyShopTests
 
         Game.Tap("Lobby/survivorsViewContainer", "OnTapButton", "Lobby/survivorsViewContainer/tapButton/COMPOSE");
         Engine.Run(0.6f);
-        foreach (int card in new[] { 0, 1 })
-            view.grid.GetComponentsInChildren<SurvivorsViewItemContainer>().First(i => i.survivorCardData.index == card).OnClickItem();
+        // Two cards of one rarity share a name; a card put into compose leaves the list.
+        Game.Tap(grid + "1[0]", "OnClickItem");
+        Game.Tap(grid + "1[0]", "OnClickItem");
+        Assert.Equal("Survivor_Normal_1", Game.Find("Lobby/survivorsViewContainer/composeSurvivors/Compose_2/Current/Icon").GetComponent<UISprite>().spriteName);
         Random.InitState(3);
         Game.Tap("Lobby/survivorsViewContainer", "OnComposeButton");
         Game.Tap("PopupDialog", "OnClickOK");
@@ -132,19 +145,20 @@ public class LobbyShopTests
         ChargeItemContainer[] items = MainLobbyController._instance.chargeShopContainer.itemGrid.GetComponentsInChildren<ChargeItemContainer>();
         Assert.Equal(new[] { "1,000", "6,000" }, items.Select(i => i.valueLabel.text));
         Assert.Equal("(5,000 + [FFB900FF]1,000[-])", items[1].bonusLabel.text);
-        items[0].OnClickBuyItem();
+        const string row = "Lobby/chargeShopContainer/itemGrid/ChargeItemContainer(Clone)";
+        Game.Tap(row + "[0]", "OnClickBuyItem");
         Game.Tap("PopupDialog", "OnClickOK");
         Assert.Equal(10, (int)Common.mainUserInfo.cash);
         Assert.Equal(1000, (int)Common.mainUserInfo.gold);
         Game.Tap("PopupDialog", "OnClickOK");
 
-        items[1].OnClickBuyItem();
+        Game.Tap(row + "[1]", "OnClickBuyItem");
         Assert.Equal("Not enough Dia. Go to the shop?", Game.Text("PopupDialog/messageLabel"));
         Game.Tap("PopupDialog", "OnClickOK");
         Engine.Step();
         items = MainLobbyController._instance.chargeShopContainer.itemGrid.GetComponentsInChildren<ChargeItemContainer>();
         Assert.Equal(new[] { "$0.99", "$4.99" }, items.Select(i => i.priceInAppLabel.text));
-        items[0].OnClickBuyItem();
+        Game.Tap(row + "[1]", "OnClickBuyItem");
         Engine.Run(0.1f);
         Assert.Equal("The purchase failed.", Game.Text("PopupDialog/messageLabel"));
         Assert.Equal(10, (int)Common.mainUserInfo.cash);
@@ -158,10 +172,10 @@ public class LobbyShopTests
         PackageItemContainer[] items = MainLobbyController._instance.packageShopContainer.itemGrid.GetComponentsInChildren<PackageItemContainer>();
         Assert.Equal(new[] { "$2.99", "$19.99" }, items.Select(i => i.priceInAppLabel.text));
         Assert.Equal("Starter package", items[0].packageTitleLabel.text);
-        items[0].OnClickBuyItem();
+        Game.Tap("Lobby/packageShopContainer/itemGrid/PackageItemContainer(Clone)[1]", "OnClickBuyItem");
         Engine.Run(0.1f);
         Assert.Equal("The purchase failed.", Game.Text("PopupDialog/messageLabel"));
-        Assert.False(Common.mainUserInfo.package[0]);
+        Assert.False(Common.mainUserInfo.package[1]);
 
         Game.Tap("Lobby/packageShopContainer", "OnTodayNoShow");
         Assert.Equal(System.DateTime.Now.ToString("yyyyMMdd"), Prefs.GetString(PrefsKeys.PackageTodayNoShow, "Show"));

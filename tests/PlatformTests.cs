@@ -73,22 +73,22 @@ public class PlatformTests
     }
 
     [Fact]
-    public void CrossBannerCyclesThroughItsGames()
+    public void CrossBannerInTheLobbyCyclesThroughItsGames()
     {
-        Game.Start("ActExample");
-        CrossMainBannerController banner = Make<CrossMainBannerController>();
-        Assert.Equal("cross_banner_icon_1", banner.icon.spriteName);
-        Assert.Equal("SLING SHOT", banner.titleLabel_1.text);
-        Assert.Equal("CHAMPIONSHIP", banner.titleLabel_2.text);
+        Game.ToLobby();
+        const string banner = "Lobby/crossBannertopRightAnchor/CrossMainBanner";
+        Assert.Equal("cross_banner_icon_1", Game.Find(banner + "/icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal("SLING SHOT", Game.Text(banner + "/titleLabel_1"));
+        Assert.Equal("CHAMPIONSHIP", Game.Text(banner + "/titleLabel_2"));
         foreach (int expected in new[] { 2, 3, 1 })
         {
-            banner.UpdateCrossMainBanner();
+            Game.Tap(banner, "UpdateCrossMainBanner");
             Engine.Run(0.4f);
-            Assert.NotEqual("cross_banner_icon_" + expected, banner.icon.spriteName);
+            Assert.NotEqual("cross_banner_icon_" + expected, Game.Find(banner + "/icon").GetComponent<UISprite>().spriteName);
             Engine.Run(0.2f);
-            Assert.Equal("cross_banner_icon_" + expected, banner.icon.spriteName);
+            Assert.Equal("cross_banner_icon_" + expected, Game.Find(banner + "/icon").GetComponent<UISprite>().spriteName);
         }
-        banner.OnClickBanner();
+        Game.Tap(banner, "OnClickBanner");
         Assert.Equal("market://details?id=YOUR_ANDROID_PACKAGE_ID_2", Application.lastOpenedURL);
     }
 }

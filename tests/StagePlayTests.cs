@@ -60,6 +60,46 @@ public class StagePlayTests
         Assert.Equal("240", Game.Text("Lobby/goldLabel"));
         Game.Tap("Lobby/battleViewContainer", "OnClickStage");
         Assert.Equal("3", Game.Text("Lobby/stageViewContainer/scrollView/0/2/stageNumberLabel"));
+        Assert.Null(Game.Find("Lobby/stageViewContainer/Select/Pre"));
+        Assert.NotNull(Game.Find("Lobby/stageViewContainer/Select/Next"));
+    }
+
+    /// <summary>The host's path to a walking zombie: its kind's name and its place among the active ones.</summary>
+    static string PathOf(ZombieMoveController zombie)
+    {
+        Transform[] kind = zombie.transform.parent.Cast<Transform>().Where(t => t.name == zombie.name && t.gameObject.activeSelf).ToArray();
+        return "Stage/Walkers/" + zombie.name + "[" + System.Array.IndexOf(kind, zombie.transform) + "]";
+    }
+
+    static void Shoot(ZombieMoveController zombie)
+    {
+        string path = PathOf(zombie);
+        Game.Tap(path, "HitBullet", "100");
+        Game.Tap(path, "OnHitScore", "20", "true");
+    }
+
+    [Fact]
+    public void ShotsScoreAndABombZombieBlastHurtsThePlayer()
+    {
+        InGameController game = StartStage(10, 500);
+        Assert.Null(Game.Find("InGameController/loadingTopPanel"));
+        Assert.Null(Game.Find("InGameController/barricadeDefenseAlarmController"));
+        ZombieMoveController[] walkers = null;
+        while ((walkers = Zombies().Where(z => z.zombieType == ZombieType.Zombie_0 && z.transform.position.z < 180f).ToArray()).Length < 2)
+            Engine.Step();
+        Shoot(walkers[1]);
+        Shoot(walkers[0]);
+        Assert.True(walkers[0].isDie && walkers[1].isDie);
+        Assert.Equal("60", game.scoreLabel.text);
+
+        ZombieMoveController bomb = null;
+        while ((bomb = Zombies().FirstOrDefault(z => z.zombieType == ZombieType.Zombie_Bomb && z.transform.position.z < 12f)) == null)
+            Engine.Step();
+        float hp = game.playerController.currentHp;
+        Game.Tap(PathOf(bomb), "HitBullet", "100");
+        Engine.Run(5f);
+        Assert.True(game.playerController.currentHp <= hp - bomb.dieBombDamage);
+        Assert.DoesNotContain(bomb.transform.Cast<Transform>(), t => t.name == "Zombie_Bomb_Effect(Clone)");
     }
 
     [Fact]

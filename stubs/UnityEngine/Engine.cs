@@ -511,11 +511,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live())
             {
                 if (!Has(mb, "OnTriggerEnter", 1)) continue;
+                Collider own = mb.gameObject.components.OfType<Collider>().FirstOrDefault(c => c.enabled);
                 foreach (Collider col in colliders)
                 {
                     if (col.gameObject == mb.gameObject || col.destroyed || !mb.live) continue;
                     Tuple<Component, Collider> pair = Tuple.Create((Component)mb, col);
-                    if (Vector3.Distance(mb.transform.position, col.transform.position) <= col.radius)
+                    if (Vector3.Distance(mb.transform.position, col.transform.position) < col.radius + (own == null ? 0f : own.radius))
                     {
                         if (inside.Add(pair)) Call(mb, "OnTriggerEnter", col);
                     }

@@ -135,7 +135,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random(1);
+        static System.Random random = new System.Random();
         public static void InitState(int seed) { random = new System.Random(seed); }
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)(random.Next(0, 1000001) / 1000000.0) * (max - min); }

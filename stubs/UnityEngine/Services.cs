@@ -216,6 +216,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
+            if (!DeviceSettings.online) { failure = "Cannot resolve destination host: the device is offline"; return; }
             try { request = client.GetAsync(url); }
             catch (Exception e) { failure = e.Message; }
         }
