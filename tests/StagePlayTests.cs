@@ -22,9 +22,10 @@ public class StagePlayTests
         }
     }
 
-    static InGameController StartStage(int stageIndex, int hp = 100)
+    static InGameController StartStage(int stageIndex, int hp = 100, bool keepProfile = false)
     {
-        Game.ToLobby();
+        if (!keepProfile)
+            Game.ToLobby();
         Common.mainUserInfo.currentStageIndex = stageIndex;
         Common.mainUserInfo.currentHP = hp;
         Game.Tap("Lobby/battleViewContainer", "OnClickStage");
@@ -127,14 +128,40 @@ public class StagePlayTests
     }
 
     [Fact]
-    public void TntKillsTheZombiesInItsLanes()
+    public void TntIsSpentOneBlastAtATimeThenBoughtForRisingDia()
     {
-        InGameController game = StartStage(3);
+        Game.ToLobby();
+        Common.mainUserInfo.currentTNTCount = 2;
+        Common.mainUserInfo.cash = 25;
+        InGameController game = StartStage(3, keepProfile: true);
+        Assert.Equal("2", game.tntCountLabel.text);
         Engine.Run(13f);
-        Game.Tap("Stage/TntBombController", "TntBomb");
+        Game.Tap("InGameController", "OnClickTNT");
+        Game.Tap("InGameController", "OnClickTNT");
+        Assert.Equal("1", game.tntCountLabel.text);
         Engine.Run(9.5f);
         Assert.Equal(100, (int)game.playerController.currentHp);
         Assert.True(game.totalScore > 0);
+        Assert.False(game.stageController.tntBombController.isBomb);
+        Game.Tap("InGameController", "OnClickTNT");
+        Assert.Equal("0", game.tntCountLabel.text);
+        Assert.True(game.stageController.tntBombController.isBomb);
+        Common.mainUserInfo.LoadData();
+        Assert.Equal(0, (int)Common.mainUserInfo.currentTNTCount);
+
+        foreach (int price in new[] { 10, 15 })
+        {
+            Engine.Run(9.5f);
+            Game.Tap("InGameController", "OnClickTNT");
+            Assert.Equal("Buy a TNT for " + price + " Dia?", Game.Text("PopupDialog/messageLabel"));
+            Game.Tap("PopupDialog", "OnClickOK");
+            Assert.True(game.stageController.tntBombController.isBomb);
+        }
+        Assert.Equal(0, (int)Common.mainUserInfo.cash);
+        Engine.Run(9.5f);
+        Game.Tap("InGameController", "OnClickTNT");
+        Assert.Equal("Not enough Dia. Go to the shop?", Game.Text("PopupDialog/messageLabel"));
+        Game.Tap("PopupDialog", "OnClickOK");
         Assert.False(game.stageController.tntBombController.isBomb);
     }
 
@@ -246,6 +273,41 @@ public class StagePlayTests
         Assert.True(game.resultFailTitle.activeSelf);
         Assert.True(game.totalScore > 0);
         Assert.Equal(game.totalScore, (int)Common.mainUserInfo.infinitiModeBestScore);
+        int score = game.totalScore;
+        Game.Tap("InGameController", "OnClickTNT");
+        Engine.Run(10f);
+        Assert.Empty(Zombies());
+        Assert.Equal(score, game.totalScore);
+    }
+
+    [Fact]
+    public void EquippedSurvivorsAddTheirRewardBoostToTheStageGold()
+    {
+        Game.ToLobby();
+        Common.mainUserInfo.currentSurvivors[0] = 3;
+        InGameController game = StartStage(0, keepProfile: true);
+        GameManager.Instance.totalSurvivorsShortPer = GameManager.Instance.totalSurvivorsLongPer = 0;
+        PlayShooting(30f, 150f);
+        Assert.Equal("Mark_GoldSkull", game.resultMedalSprite.spriteName);
+        Assert.Equal("330", game.resultRewardLabel.text);
+        Game.Tap("InGameController", "OnClickResultOK");
+        Engine.Run(0.5f);
+        Assert.Equal("330", Game.Text("Lobby/goldLabel"));
+    }
+
+    [Fact]
+    public void ClearingTheLastStageLeavesEveryStageCleared()
+    {
+        InGameController game = StartStage(19, 1000);
+        PlayShooting(60f, 150f);
+        Assert.True(game.resultSuccessTitle.activeSelf);
+        Assert.Equal(20, (int)Common.mainUserInfo.currentStageIndex);
+        Game.Tap("InGameController", "OnClickResultOK");
+        Engine.Run(0.5f);
+        Game.Tap("Lobby/battleViewContainer", "OnClickStage");
+        Assert.Equal(-720f, Game.Find("Lobby/stageViewContainer/scrollView").transform.localPosition.x);
+        Game.Tap("Lobby/stageViewContainer", "OnQuickStartStage");
+        Assert.Equal("STAGE 20", Game.Text("Lobby/stageViewContainer/stageInfoPopup/TopBG/TitleBG/Label"));
     }
 }
 

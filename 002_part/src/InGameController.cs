@@ -21,6 +21,7 @@ public class InGameController : MonoBehaviour
     public UILabel scoreLabel;
     public UILabel enemyCountLabel;
     public UILabel bossHPLabel;
+    public UILabel tntCountLabel;
 
     public GameObject resultContainer;
     public GameObject resultSuccessTitle;
@@ -32,6 +33,7 @@ public class InGameController : MonoBehaviour
     public int totalScore;
     public float resultDelay = 1f;
     private bool isEndGame;
+    private int tntBuyCount;
 
     void Start()
     {
@@ -51,6 +53,8 @@ public class InGameController : MonoBehaviour
         totalScore = 0;
         isEndGame = false;
         scoreLabel.text = "0";
+        tntBuyCount = 0;
+        tntCountLabel.text = Common.mainUserInfo.currentTNTCount.ToString();
         tntWarnigAlarmUI.SetActive(false);
         resultContainer.SetActive(false);
         multiResultContainer.gameObject.SetActive(false);
@@ -119,6 +123,45 @@ public class InGameController : MonoBehaviour
         bossHPLabel.text = hp + "/" + maxHp;
     }
 
+    /// <summary>
+    /// The TNT button: while no blast is under way, sets off an owned TNT; with none left, offers
+    /// one for Dia, dearer with each one bought in this run.
+    /// </summary>
+    public void OnClickTNT()
+    {
+        if (stageController.tntBombController.isBomb)
+            return;
+        if (Common.mainUserInfo.currentTNTCount > 0)
+        {
+            Common.mainUserInfo.currentTNTCount -= 1;
+            Common.mainUserInfo.SaveData();
+            tntCountLabel.text = Common.mainUserInfo.currentTNTCount.ToString();
+            stageController.tntBombController.TntBomb();
+            return;
+        }
+        int price = TntPrice();
+        if (price > Common.mainUserInfo.cash)
+        {
+            PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"), StringDatabase.GetString("UI_NotEnoughCashDesc"), PopupType.MB_OK);
+            return;
+        }
+        PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"),
+            string.Format(StringDatabase.GetString("UI_BuyInGameTNTDesc"), price), PopupType.MB_OKCancle, gameObject, "OnBuyTNT");
+    }
+
+    private int TntPrice()
+    {
+        return GameDataBase.GetInstance().inGameTNTBuyPrice + GameDataBase.GetInstance().inGameTNTBuyUpPrice * tntBuyCount;
+    }
+
+    public void OnBuyTNT()
+    {
+        Common.mainUserInfo.SetUserCash(-TntPrice(), "InGameBuyTNT");
+        tntBuyCount++;
+        Common.mainUserInfo.currentTNTCount += 1;
+        OnClickTNT();
+    }
+
     public void OnTntWarringlarmUI(bool isShow)
     {
         tntWarnigAlarmUI.SetActive(isShow);
@@ -172,11 +215,12 @@ public class InGameController : MonoBehaviour
         MedalType savedMedal = userInfo.currentMedalTypes[stageIndex];
         if (medal != MedalType.Size && (savedMedal == MedalType.Size || medal > savedMedal))
             userInfo.currentMedalTypes[stageIndex] = medal;
-        if (stageIndex == userInfo.currentStageIndex && stageIndex < GameDataBase.GetInstance().stageDatase.Count - 1)
+        if (stageIndex == userInfo.currentStageIndex)
             userInfo.currentStageIndex = stageIndex + 1;
         if (stageIndex == 0)
             userInfo.isClearStageTuto = true;
 
+        rewardGold += SurvivorsRewardBonus(rewardGold);
         userInfo.SetUserGold(rewardGold, "StageClearRewardGold");
         SocialManager.Instance.UpdateAchievementDatas();
         SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);
@@ -189,6 +233,15 @@ public class InGameController : MonoBehaviour
             PopupDialogController.Create(StringDatabase.GetString("UI_ReviewTitle"), StringDatabase.GetString("UI_ReviewDesc"),
                 PopupType.MB_OKCancle, gameObject, "OnReview");
         }
+    }
+
+    /// <summary>
+    /// The equipped survivors' reward boost, a whole-number percentage of the gold, as the
+    /// multiplayer result adds it.
+    /// </summary>
+    private int SurvivorsRewardBonus(int rewardGold)
+    {
+        return (int)(rewardGold * GameManager.Instance.totalSurvivorsRewardPer / 100);
     }
 
     public void OnReview()
@@ -215,6 +268,7 @@ public class InGameController : MonoBehaviour
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti && totalScore > userInfo.infinitiModeBestScore)
             userInfo.infinitiModeBestScore = totalScore;
 
+        rewardGold += SurvivorsRewardBonus(rewardGold);
         userInfo.SetUserGold(rewardGold, "StageFailRewardGold");
         SocialManager.Instance.UpdateAchievementDatas();
         SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);

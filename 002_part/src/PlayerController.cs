@@ -23,7 +23,10 @@ public class PlayerController : MonoBehaviour
             Common.mainUserInfo.achievementFirstDamage = true;
         // Endless waves never run out, so the run ends when the HP does.
         if (currentHp <= 0 && GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti)
+        {
             Common.InGameController.GameOver();
+            Common.InGameController.stageController.DestroyBarricade();
+        }
 
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Multi)
         {
