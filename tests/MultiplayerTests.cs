@@ -105,6 +105,71 @@ public class MultiplayerTests
         Assert.NotNull(Game.Find("InGameController/multiResultContainer/button"));
     }
 
+    static void FromPeer(string json)
+    {
+        GooglePlayRTM.Instance.Receive(new GP_RTM_Network_Package("peer", Encoding.UTF8.GetBytes(json)));
+    }
+
+    /// <summary>A match against another player: the peer is seated, sends its info and its loading.</summary>
+    static InGameController PeerMatch()
+    {
+        OpenRoom();
+        GooglePlayRTM.Instance.Seat(new GP_Participant("peer", "peer", "2", "", "", "Rival"));
+        Engine.Run(0.1f);
+        FromPeer("{\"header\":\"SendPlayerInfo\",\"currentHP\":100,\"countryCode\":\"kr\"}");
+        Engine.Run(30f);
+        FromPeer("{\"header\":\"LoadingComplete\",\"displayPlayerId\":\"Rival\"}");
+        GooglePlayRTM.Instance.sent.Clear();
+        Engine.Run(2f);
+        Assert.Equal("Map_Multi", UnityEngine.SceneManagement.SceneManager.activeScene);
+        Assert.Empty(GooglePlayRTM.Instance.sent);
+        return Common.InGameController;
+    }
+
+    [Fact]
+    public void ARivalsHitsScoreAndHpReachTheMap()
+    {
+        InGameController game = PeerMatch();
+        Assert.Equal("3000/3000", game.bossHPLabel.text);
+        Assert.False(MultiAIManager.Instance.isMultiAIStart);
+        FromPeer("{\"header\":\"HitBoss\",\"displayPlayerId\":\"Rival\",\"damege\":300,\"bossHP\":2700}");
+        FromPeer("{\"header\":\"PlayerScore\",\"displayPlayerId\":\"Rival\",\"playerScore\":120}");
+        FromPeer("{\"header\":\"PlayerHit\",\"displayPlayerId\":\"Rival\",\"damege\":10,\"playerHP\":90}");
+        Assert.Equal(2700f, game.stageController.bossZombieContainer.hp);
+        Assert.Equal("2700/3000", game.bossHPLabel.text);
+        MultiPlayerItemContainer rival = game.multiTopViewContainer.playerList["Rival"];
+        Assert.Equal(120, rival.score);
+        Assert.Equal(90, rival.currentHP);
+        Assert.Equal("0", rival.gameObject.name);
+    }
+
+    [Fact]
+    public void APeerMatchEndsWhenEveryPlayerHasEnded()
+    {
+        InGameController game = PeerMatch();
+        Engine.Run(92f);
+        Assert.Equal("00", game.multiTopViewContainer.timmerLabel.text);
+        Assert.Contains(GooglePlayRTM.Instance.sent, packet => Encoding.UTF8.GetString(packet).Contains("\"EndGame\""));
+        Assert.False(game.multiResultContainer.gameObject.activeSelf);
+        FromPeer("{\"header\":\"EndGame\",\"displayPlayerId\":\"Rival\",\"isSuccess\":false}");
+        Engine.Run(1.1f);
+        Assert.True(game.multiResultContainer.gameObject.activeSelf && game.multiResultContainer.failTitle.activeSelf);
+        Assert.Equal(1, (int)Common.mainUserInfo.multiPlayCount);
+
+        game = PeerMatch();
+        GooglePlayRTM.Instance.Leave("peer");
+        Engine.Run(0.1f);
+        Assert.Equal(0, game.multiTopViewContainer.playerList["Rival"].currentHP);
+        Engine.Run(93f);
+        Assert.True(game.multiResultContainer.gameObject.activeSelf);
+        Assert.Equal(1, (int)Common.mainUserInfo.multiPlayCount);
+
+        game = PeerMatch();
+        GooglePlayRTM.Instance.Leave(NetworkManager.Instance.myPlayer.id);
+        Engine.Run(1.2f);
+        Assert.True(game.multiResultContainer.gameObject.activeSelf);
+    }
+
     [Fact]
     public void PacketsGoThroughTheRoomAndAreDispatchedByHeader()
     {

@@ -1,5 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Util;
+using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -34,6 +35,7 @@ public class InGameController : MonoBehaviour
     public float resultDelay = 1f;
     private bool isEndGame;
     private int tntBuyCount;
+    private bool isMultiSuccess;
 
     void Start()
     {
@@ -74,8 +76,20 @@ public class InGameController : MonoBehaviour
         {
             multiTopViewContainer.Init(EndMulti);
             multiTopViewContainer.StartTimmer();
+            UpdateBossHP(GameDataBase.GetInstance().multiBossHP, GameDataBase.GetInstance().multiBossHP);
             MultiAIManager.Instance.aiBossShotTime = 0f;
-            NetworkManager.Instance.SendLoadingCompelte();
+
+            // What the other players send during a match against them.
+            NetworkManager network = NetworkManager.Instance;
+            if (!MultiAIManager.Instance.isMultiAIStart)
+            {
+                network.SetEventRecvFunction(PacketHeader.HitBoss, OnRecvHitBoss);
+                network.SetEventRecvFunction(PacketHeader.PlayerScore, OnRecvPlayerScore);
+                network.SetEventRecvFunction(PacketHeader.PlayerHit, OnRecvPlayerHit);
+                network.SetEventRecvFunction(PacketHeader.EndGame, OnRecvEndGame);
+                network.OnDisconnectedRival = OnDisconnectedRival;
+                network.OnDisconnected = network.OnPlayDisconnected = OnDisconnected;
+            }
         }
         stageController.GameStart();
     }
@@ -332,12 +346,79 @@ public class InGameController : MonoBehaviour
 
     public void SendEndGame(bool isSuccess)
     {
+        isMultiSuccess = isSuccess;
         NetworkManager.Instance.isPlayerEndGame[0] = true;
         Packet_EndGame packet = new Packet_EndGame();
         packet.header = PacketHeader.EndGame.ToString();
         packet.displayPlayerId = NetworkManager.Instance.myPlayer.DisplayName;
         packet.isSuccess = isSuccess;
         NetworkManager.Instance.SendPacket<Packet_EndGame>(packet);
+        CheckAllEndGame();
+    }
+
+    private void OnRecvHitBoss(string recvPacketStr)
+    {
+        Packet_HitBoss packet = JsonMapper.ToObject<Packet_HitBoss>(recvPacketStr);
+        stageController.BossShoot(false, packet.damege, packet.bossHP, true, false);
+    }
+
+    private void OnRecvPlayerScore(string recvPacketStr)
+    {
+        Packet_PlayerScore packet = JsonMapper.ToObject<Packet_PlayerScore>(recvPacketStr);
+        multiTopViewContainer.UpdatePlayerScore(packet.displayPlayerId, packet.playerScore);
+    }
+
+    private void OnRecvPlayerHit(string recvPacketStr)
+    {
+        Packet_PlayerHit packet = JsonMapper.ToObject<Packet_PlayerHit>(recvPacketStr);
+        multiTopViewContainer.UpdatePlayerHP(packet.displayPlayerId, packet.damege, packet.playerHP);
+    }
+
+    private void OnRecvEndGame(string recvPacketStr)
+    {
+        SetRivalEndGame(JsonMapper.ToObject<Packet_EndGame>(recvPacketStr).displayPlayerId);
+        CheckAllEndGame();
+    }
+
+    /// <summary>
+    /// A rival who drops out is marked on the top bar and no longer waited for.
+    /// </summary>
+    private void OnDisconnectedRival(string displayName)
+    {
+        if (multiTopViewContainer.playerList.ContainsKey(displayName))
+            multiTopViewContainer.UpdateDisconnectedPlayerHP(displayName);
+        SetRivalEndGame(displayName);
+        CheckAllEndGame();
+    }
+
+    private void OnDisconnected()
+    {
+        EndMulti(multiTopViewContainer.currentBossHP <= 0, true);
+    }
+
+    /// <summary>
+    /// A rival's end flag is its slot + 1; slot 0 is the local player's.
+    /// </summary>
+    private void SetRivalEndGame(string displayName)
+    {
+        for (int i = 0; i < NetworkManager.Instance.rivalPlayer.Length; i++)
+            if (NetworkManager.Instance.rivalPlayer[i] != null && NetworkManager.Instance.rivalPlayer[i].DisplayName == displayName)
+                NetworkManager.Instance.isPlayerEndGame[i + 1] = true;
+    }
+
+    /// <summary>
+    /// The match ends once the local player and every rival on the top bar have ended, with the
+    /// result the local player reported.
+    /// </summary>
+    private void CheckAllEndGame()
+    {
+        NetworkManager network = NetworkManager.Instance;
+        if (!network.isPlayerEndGame[0])
+            return;
+        for (int i = 0; i < network.rivalPlayer.Length; i++)
+            if (network.rivalPlayer[i] != null && multiTopViewContainer.playerList.ContainsKey(network.rivalPlayer[i].DisplayName) && !network.isPlayerEndGame[i + 1])
+                return;
+        EndMulti(isMultiSuccess);
     }
 
     /// <summary>
@@ -357,6 +438,7 @@ public class InGameController : MonoBehaviour
     private IEnumerator MultiResult(bool isSuccess)
     {
         yield return new WaitForSeconds(resultDelay);
+        tntWarnigAlarmUI.SetActive(false);
         multiResultContainer.SetResult(isSuccess);
         Common.mainUserInfo.multiPlayCount += 1;
         Common.mainUserInfo.SaveData();

@@ -265,6 +265,21 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
     /// <summary>There is no peer in the room: what is sent stays here.</summary>
     public void SendDataToAll(byte[] data, GP_RTM_PackageType type) { sent.Add(data); }
 
+    /// <summary>A test's own call: a peer takes a seat in the open room, which then starts.</summary>
+    public void Seat(GP_Participant peer)
+    {
+        currentRoom.participants.Add(peer);
+        currentRoom.status = GP_RTM_RoomStatus.ROOM_STATUS_ACTIVE;
+        Engine.Later(() => { ActionPeersConnected(new[] { peer.id }); ActionRoomUpdated(currentRoom); });
+    }
+
+    /// <summary>A test's own call: a participant leaves the room (the local player's id: this device drops out).</summary>
+    public void Leave(string participantId)
+    {
+        currentRoom.participants.RemoveAll(p => p.id == participantId);
+        Engine.Later(() => ActionPeersDisconnected(new[] { participantId }));
+    }
+
     /// <summary>A package arriving from a peer.</summary>
     public void Receive(GP_RTM_Network_Package package)
     {
