@@ -234,12 +234,7 @@ public class InGameController : MonoBehaviour
         if (stageIndex == 0)
             userInfo.isClearStageTuto = true;
 
-        rewardGold += SurvivorsRewardBonus(rewardGold);
-        userInfo.SetUserGold(rewardGold, "StageClearRewardGold");
-        SocialManager.Instance.UpdateAchievementDatas();
-        SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);
-        SoundManager.Instance.PlaySFX("std_clearstage");
-        ShowResult(true, medal, rewardGold);
+        GrantResult(true, medal, rewardGold);
 
         if (stageIndex == GameDataBase.GetInstance().showReviewPopupStageClearIndex)
         {
@@ -247,15 +242,6 @@ public class InGameController : MonoBehaviour
             PopupDialogController.Create(StringDatabase.GetString("UI_ReviewTitle"), StringDatabase.GetString("UI_ReviewDesc"),
                 PopupType.MB_OKCancle, gameObject, "OnReview");
         }
-    }
-
-    /// <summary>
-    /// The equipped survivors' reward boost, a whole-number percentage of the gold, as the
-    /// multiplayer result adds it.
-    /// </summary>
-    private int SurvivorsRewardBonus(int rewardGold)
-    {
-        return (int)(rewardGold * GameManager.Instance.totalSurvivorsRewardPer / 100);
     }
 
     public void OnReview()
@@ -282,12 +268,21 @@ public class InGameController : MonoBehaviour
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti && totalScore > userInfo.infinitiModeBestScore)
             userInfo.infinitiModeBestScore = totalScore;
 
-        rewardGold += SurvivorsRewardBonus(rewardGold);
-        userInfo.SetUserGold(rewardGold, "StageFailRewardGold");
+        GrantResult(false, MedalType.Size, rewardGold);
+    }
+
+    /// <summary>
+    /// Grants the run's gold with the equipped survivors' reward boost (a whole-number percentage,
+    /// as the multiplayer result adds it), then shows the result.
+    /// </summary>
+    private void GrantResult(bool isSuccess, MedalType medal, int rewardGold)
+    {
+        rewardGold += (int)(rewardGold * GameManager.Instance.totalSurvivorsRewardPer / 100);
+        Common.mainUserInfo.SetUserGold(rewardGold, isSuccess ? "StageClearRewardGold" : "StageFailRewardGold");
         SocialManager.Instance.UpdateAchievementDatas();
         SocialManager.Instance.UpdateLeaderBoard(GameManager.Instance.gamePlayMode);
-        SoundManager.Instance.PlaySFX("std_failstage");
-        ShowResult(false, MedalType.Size, rewardGold);
+        SoundManager.Instance.PlaySFX(isSuccess ? "std_clearstage" : "std_failstage");
+        ShowResult(isSuccess, medal, rewardGold);
     }
 
     /// <summary>

@@ -65,14 +65,9 @@ public class ItemShopContainer : MonoBehaviour
             gachaCardSprite.spriteName = card.rareType.ToString();
             gachaDisplayPanel.SetActive(true);
         }
-        else if (etcShopData.type == EtcShopItemType.TNT)
-        {
-            Common.mainUserInfo.BuyItem(ItemType.TNT, etcShopData.index, etcShopData.count);
-            PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"), StringDatabase.GetString("UI_BuyItemCompleteDesc"), PopupType.MB_OK);
-        }
         else
         {
-            Common.mainUserInfo.BuyItem(ItemType.HP, etcShopData.index, etcShopData.count);
+            Common.mainUserInfo.BuyItem(etcShopData.type == EtcShopItemType.TNT ? ItemType.TNT : ItemType.HP, etcShopData.index, etcShopData.count);
             PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"), StringDatabase.GetString("UI_BuyItemCompleteDesc"), PopupType.MB_OK);
         }
         MainLobbyController._instance.UpdateUserInfo();

@@ -1,7 +1,8 @@
 // Stand-in for the phone's game services plug-in (sign-in, achievements, leaderboards, saved
 // games, locale, store settings) and its real-time rooms. A plain stand-in: the player starts
 // signed out and signs in on request while the device is online; a room holds only the local
-// player, and dummies when asked, so a match has no other player.
+// player, and dummies when asked, so a match has no other player unless a test's own call seats a
+// peer (Seat), hands in its packets (Receive) or lets it leave (Leave).
 using System;
 using System.Collections.Generic;
 using System.Linq;
