@@ -171,6 +171,25 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void ARivalWhoLeavesTheRoomClearsOnlyItsOwnInfo()
+    {
+        OpenRoom();
+        GooglePlayRTM.Instance.Seat(new GP_Participant("bob", "bob", "2", "", "", "Bob"));
+        GooglePlayRTM.Instance.Seat(new GP_Participant("carl", "carl", "2", "", "", "Carl"));
+        Engine.Run(0.1f);
+        FromPeer("{\"header\":\"SendPlayerInfo\",\"currentHP\":80,\"countryCode\":\"DE\"}");
+        FromPeer("{\"header\":\"SendPlayerInfo\",\"currentHP\":60,\"countryCode\":\"FR\"}");
+        GooglePlayRTM.Instance.Leave("bob");
+        Engine.Run(30f);
+        FromPeer("{\"header\":\"LoadingComplete\",\"displayPlayerId\":\"Carl\"}");
+        Engine.Run(2f);
+        FromPeer("{\"header\":\"PlayerScore\",\"displayPlayerId\":\"Carl\",\"playerScore\":500}");
+        MultiPlayerItemContainer carl = Common.InGameController.multiTopViewContainer.playerList["Carl"];
+        Assert.Equal(500, carl.score);
+        Assert.Equal(60, carl.currentHP);
+    }
+
+    [Fact]
     public void PacketsGoThroughTheRoomAndAreDispatchedByHeader()
     {
         OpenRoom();

@@ -609,7 +609,7 @@ public class LobbyMultiViewContainer : MonoBehaviour
 			isMatched = false;
 		}
 
-		Common.isSaveMultiRivalUserInfo[disconnetPlayerIndex] = false;
+		Common.isSaveMultiRivalUserInfo[disconnetPlayerIndex - 1] = false;
 
         player_waitObjects[disconnetPlayerIndex - 1].SetActive(true);
         player_flag[disconnetPlayerIndex].gameObject.SetActive(false);
