@@ -238,7 +238,7 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
 
     public void SetVariant(int value) { variant = value; }
 
-    /// <summary>Opens a room that holds the local player; no one else joins.</summary>
+    /// <summary>Opens a room that holds the local player; others join only by a test's Seat.</summary>
     public void FindMatch(int minPlayers, int maxPlayers)
     {
         GooglePlayerTemplate me = GooglePlayManager.Instance.player;
@@ -263,7 +263,7 @@ public class GooglePlayRTM : SA.Common.Pattern.Singleton<GooglePlayRTM>
 
     public void RoomInit() { currentRoom = new GP_RTM_Room(); }
 
-    /// <summary>There is no peer in the room: what is sent stays here.</summary>
+    /// <summary>No peer device receives it: what is sent stays here.</summary>
     public void SendDataToAll(byte[] data, GP_RTM_PackageType type) { sent.Add(data); }
 
     /// <summary>A test's own call: a peer takes a seat in the open room, which then starts.</summary>
