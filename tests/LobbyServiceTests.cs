@@ -58,6 +58,30 @@ public class LobbyServiceTests
     }
 
     [Fact]
+    public void ARewardVideoThatLoadsLateLeavesTheNextShowItsFullWait()
+    {
+        Game.ToLobby();
+        MobileAds.noFill = true;
+        RewardBasedVideoAd.Instance.LoadAd(new AdRequest.Builder().Build(), "reward-android");
+        Game.Tap("Lobby", "ShowRewardedVideoAd");
+        Engine.Run(3f);
+        MobileAds.noFill = false;
+        RewardBasedVideoAd.Instance.LoadAd(new AdRequest.Builder().Build(), "reward-android");
+        MobileAds.noFill = true;
+        Engine.Run(2f);
+        Assert.Equal(10, (int)Common.mainUserInfo.cash);
+
+        Common.mainUserInfo.SetShowRewardVideoTime(DateTime.UtcNow.AddMinutes(-10));
+        Game.Tap("PopupDialog", "OnClickOK");
+        Engine.Run(0.1f);
+        Game.Tap("Lobby", "ShowRewardedVideoAd");
+        Engine.Run(4f);
+        Assert.Equal(0, (int)Common.mainUserInfo.gold);
+        Engine.Run(2f);
+        Assert.Equal(100, (int)Common.mainUserInfo.gold);
+    }
+
+    [Fact]
     public void InterstitialMutesUntilClosedAndNoAdStopsAds()
     {
         Game.ToLobby();
@@ -72,7 +96,6 @@ public class LobbyServiceTests
         Common.mainUserInfo.SetNoAdPurchased();
         Assert.NotNull(Game.Find("Lobby/noAdBannerBG"));
         AdMobMediationManager.Instance.DestroyBanner();
-        AdMobMediationManager.Instance.isLoadedInterstitial = false;
         AdMobMediationManager.Instance.LoadBanner();
         AdMobMediationManager.Instance.LoadInterstitial();
         Assert.False(AdMobMediationManager.Instance.isLoadedInterstitial);
@@ -95,6 +118,10 @@ public class LobbyServiceTests
         }
         Game.ToLobby(keepData: true);
         Assert.Null(Game.Find("Lobby/crossPromotionBannerPanel"));
+
+        using (new Server(("/crosspromotion.json", "{\"notilistcnt\": 1}"), ("/moregames.json", "[{\"package\": 1}]")))
+            Game.ToLobby();
+        Assert.Equal("Lobby", UnityEngine.SceneManagement.SceneManager.activeScene);
     }
 
     [Fact]

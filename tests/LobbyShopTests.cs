@@ -177,6 +177,16 @@ public class LobbyShopTests
         Assert.Equal("The purchase failed.", Game.Text("PopupDialog/messageLabel"));
         Assert.False(Common.mainUserInfo.package[1]);
 
+        Game.Tap("PopupDialog", "OnClickOK");
+        Game.Tap("Lobby", "OnShowLeaderboard");
+        Engine.Run(0.1f);
+        VelrovoGoogleIAB.Instance.SendMessage("onRecivedSKUAmountPrice", "USD" + string.Concat(Enumerable.Repeat("@Item@2990000", 20)));
+        Billing.PayNext();
+        Game.Tap("Lobby/packageShopContainer/itemGrid/PackageItemContainer(Clone)[1]", "OnClickBuyItem");
+        Engine.Run(0.1f);
+        Assert.StartsWith("[00ff00]Weapon package[-]", Game.Text("PopupDialog/messageLabel"));
+        Assert.True(Common.mainUserInfo.package[1]);
+
         Game.Tap("Lobby/packageShopContainer", "OnTodayNoShow");
         Assert.Equal(System.DateTime.Now.ToString("yyyyMMdd"), Prefs.GetString(PrefsKeys.PackageTodayNoShow, "Show"));
         Game.Tap("Lobby/packageShopContainer", "OnTodayNoShow");

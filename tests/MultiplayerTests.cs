@@ -51,6 +51,17 @@ public class MultiplayerTests
         Assert.Null(Game.Find("Lobby/lobbyMultiViewContainer"));
         Assert.Equal(GP_RTM_RoomStatus.ROOM_VARIANT_DEFAULT, GooglePlayRTM.Instance.currentRoom.status);
 
+        Game.Tap("Lobby/battleViewContainer", "OnClickMultiBoss");
+        Engine.Run(0.5f);
+        int drops = 0;
+        NetworkManager.Instance.OnPlayDisconnected = () => drops++;
+        UM_GameServiceManager.OnPlayerDisconnected();
+        Assert.Equal(1, drops);
+        Assert.Single(Object.FindObjectsOfType<PopupDialogController>());
+        Game.Tap("PopupDialog", "OnClickOK");
+        Engine.Run(0.1f);
+        Assert.Null(Game.Find("Lobby/lobbyMultiViewContainer"));
+
         DeviceSettings.online = false;
         Game.Tap("Lobby/battleViewContainer", "OnClickMultiBoss");
         Assert.Equal("Unable to connect to the network.", Game.Text("PopupDialog/messageLabel"));

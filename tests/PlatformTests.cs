@@ -62,12 +62,16 @@ public class PlatformTests
         AutoDeactive never = Make<AutoDeactive>(c => c.delayTime = 0f);
         AudoDelayDeactive delayed = Make<AudoDelayDeactive>(c => c.lifeTime = 1f);
         AutoDestroyObject destroyed = Make<AutoDestroyObject>(c => c.delayTime = 1f);
-        Engine.Run(0.9f);
+        Engine.Run(0.5f);
+        delayed.Reset();
+        Engine.Run(0.4f);
         Assert.True(deactive.gameObject.activeSelf && delayed.gameObject.activeSelf && destroyed != null);
         Engine.Run(0.2f);
         Assert.False(deactive.gameObject.activeSelf);
-        Assert.False(delayed.gameObject.activeSelf);
+        Assert.True(delayed.gameObject.activeSelf);
         Assert.True(destroyed == null);
+        Engine.Run(0.5f);
+        Assert.False(delayed.gameObject.activeSelf);
         Engine.Run(2f);
         Assert.True(never.gameObject.activeSelf);
     }

@@ -22,6 +22,18 @@ public class StagePlayTests
         }
     }
 
+    /// <summary>Starts a zombie of that prefab walking down a lane, as the stage spawns one.</summary>
+    static ZombieMoveController Spawn(StageController stage, string prefab, int path)
+    {
+        GameObject go = Object.Instantiate(Resources.Load("Prefabs/Zombie/" + prefab), Vector3.zero, Quaternion.identity, stage.walkers.transform) as GameObject;
+        ZombieMoveController zombie = go.GetComponent<ZombieMoveController>();
+        zombie.pathContainer = stage.zombieMovePath[path];
+        zombie.zombieType = Assets.Scripts.Util.EnumUtil<ZombieType>.Parse(prefab);
+        zombie.OnStart();
+        zombie.StartMove();
+        return zombie;
+    }
+
     static InGameController StartStage(int stageIndex, int hp = 100, bool keepProfile = false)
     {
         if (!keepProfile)
@@ -172,16 +184,7 @@ public class StagePlayTests
         Engine.Run(0.1f);
         StageController stage = game.stageController;
         stage.isStart = false;
-        ZombieMoveController Spawn(string prefab, int path)
-        {
-            GameObject go = Object.Instantiate(Resources.Load("Prefabs/Zombie/" + prefab), Vector3.zero, Quaternion.identity, stage.walkers.transform) as GameObject;
-            ZombieMoveController zombie = go.GetComponent<ZombieMoveController>();
-            zombie.pathContainer = stage.zombieMovePath[path];
-            zombie.zombieType = EnumUtilParse(prefab);
-            zombie.OnStart();
-            zombie.StartMove();
-            return zombie;
-        }
+        ZombieMoveController Spawn(string prefab, int path) { return StagePlayTests.Spawn(stage, prefab, path); }
 
         ZombieMoveController walker = Spawn("Zombie_0", 0);
         Engine.Step();
@@ -223,8 +226,6 @@ public class StagePlayTests
         Assert.Equal(z, stopped.transform.position.z);
     }
 
-    static ZombieType EnumUtilParse(string prefab) { return Assets.Scripts.Util.EnumUtil<ZombieType>.Parse(prefab); }
-
     [Fact]
     public void TutorialWaitsForThePlayer()
     {
@@ -257,6 +258,31 @@ public class StagePlayTests
         Assert.True(game.resultContainer.activeSelf);
         Engine.Step();
         Assert.Empty(Zombies());
+    }
+
+    [Fact]
+    public void AZombieTheDeadZoneTakesMidFlashIsReusedAtItsOwnSpeedAndFlashesAgain()
+    {
+        Game.ToLobby();
+        Game.Tap("Lobby/battleViewContainer", "OnClickMiniGame");
+        Engine.Run(1.2f);
+        ZombieMoveController revived = Spawn(Common.InGameController.stageController, "Zombie_Revival", 1);
+        Engine.Step();
+        revived.HitBullet(100);
+        Engine.Run(2.5f);
+        while (revived.transform.position.z > 5f)
+            Engine.Step();
+        revived.HitBullet(10);
+        Engine.Run(0.12f);
+        Assert.False(revived.gameObject.activeSelf);
+
+        SkinnedMeshRenderer body = revived.zombieObject.GetComponent<SkinnedMeshRenderer>();
+        revived.gameObject.SetActive(true);
+        body.materials[0].color = Color.white;
+        revived.OnStart();
+        Assert.Equal(10f, revived.speed);
+        revived.HitBullet(10);
+        Assert.Equal(Color.red, body.materials[0].color);
     }
 
     [Fact]

@@ -209,10 +209,11 @@ public class AdMobMediationManager : MonoBehaviour
 
     /// <summary>
     /// Polls once per frame for up to waitingTime seconds (5 from Initialize) for the video to
-    /// finish loading. timer is a field, so only a timeout or Initialize sets it back to 0.
+    /// finish loading. Each show starts its wait from 0.
     /// </summary>
     public IEnumerator StartShowAd()
     {
+        timer = 0;
         while (!_RewardBasedVideo.IsLoaded())
         {
             timer += Time.deltaTime;
@@ -278,9 +279,11 @@ public class AdMobMediationManager : MonoBehaviour
         isLoadedInterstitial = false;
         isInterstitialLoading = true;
 
+        // Each load builds a new ad object and destroys the previous one. The handlers attached
+        // below are removed in the loaded or failed handler.
+        if (this._Interstitial != null)
+            this._Interstitial.Destroy();
         this._Interstitial = null;
-        // Each load builds a new ad object. The handlers attached below are removed in the loaded
-        // or failed handler.
         this._Interstitial = new InterstitialAd(_strAdInterstitialUnitID);
 
 
@@ -462,12 +465,16 @@ public class AdMobMediationManager : MonoBehaviour
     /// </summary>
     public void DestroyBanner()
     {
-        // Also destroys the interstitial object along with the banner.
+        // Also destroys the interstitial object along with the banner, and clears its flags so the
+        // next LoadInterstitial requests a new one.
         if (_SmallBannerView != null)
             _SmallBannerView.Destroy();
 
         if (_Interstitial != null)
             _Interstitial.Destroy();
+        _Interstitial = null;
+        isLoadedInterstitial = false;
+        isInterstitialLoading = false;
 
         isBannerShow = false;
         Debug.Log("Destroy Banner.");

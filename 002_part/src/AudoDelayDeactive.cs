@@ -13,11 +13,11 @@ public class AudoDelayDeactive : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds another pending call without cancelling the first. Unity also calls Reset in the
-    /// editor.
+    /// Cancels the pending call and starts the wait again. Unity also calls Reset in the editor.
     /// </summary>
     public void Reset()
     {
+        CancelInvoke("OnDeactive");
         Invoke("OnDeactive", lifeTime);
     }
 

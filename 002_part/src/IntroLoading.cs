@@ -170,21 +170,28 @@ public class IntroLoading : MonoBehaviour
 
             if (string.IsNullOrEmpty(serverLW2Download.error))
             {
-                JsonData customInfo = JsonMapper.ToObject(serverLW2Download.text);
-
-                if (FMUtil.JsonDataContainsKey(customInfo, "notilistcnt") == true)
+                // A malformed answer leaves the banner fields as they were, and loading goes on.
+                try
                 {
-                    // Each list entry overwrites the banner fields, so the last entry wins. If the
-                    // count is missing or 0, earlier values stay.
-                    if ((int)customInfo["notilistcnt"] > 0)
+                    JsonData customInfo = JsonMapper.ToObject(serverLW2Download.text);
+
+                    if (FMUtil.JsonDataContainsKey(customInfo, "notilistcnt") == true)
                     {
-                        for (int i = 0; i < customInfo["notilist"].Count; i++)
+                        // Each list entry overwrites the banner fields, so the last entry wins. If
+                        // the count is missing or 0, earlier values stay.
+                        if ((int)customInfo["notilistcnt"] > 0)
                         {
-                            string packageName = (string)customInfo["notilist"][i]["id"];
-                            GameManager.Instance.crossPromotionBannerImage_url = (string)customInfo["notilist"][i]["url"] + ".png";
-                            GameManager.Instance.crossPromotionBannerLink_url = "market://details?id=" + packageName;
+                            for (int i = 0; i < customInfo["notilist"].Count; i++)
+                            {
+                                string packageName = (string)customInfo["notilist"][i]["id"];
+                                GameManager.Instance.crossPromotionBannerImage_url = (string)customInfo["notilist"][i]["url"] + ".png";
+                                GameManager.Instance.crossPromotionBannerLink_url = "market://details?id=" + packageName;
+                            }
                         }
                     }
+                }
+                catch (Exception)
+                {
                 }
             }
             serverLW2Download.Dispose();

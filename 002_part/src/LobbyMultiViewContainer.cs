@@ -131,8 +131,8 @@ public class LobbyMultiViewContainer : MonoBehaviour
 
 		roomStatusLabel.text = StringDatabase.GetString("UI_MultiReadyTitle");
 
-		// This handler is added with += on every call and never removed here, so calling this
-		// method more than once adds it more than once.
+		// Removed first, so calling this method again does not add the handler twice.
+		UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
 		UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
 		NetworkManager.Instance.OnDisconnected = OnDisconnected;
 		NetworkManager.Instance.OnConnectedRival = OnConnectedRival;

@@ -61,13 +61,26 @@ public class MoreGameManager : MonoBehaviour
             yield break;
         }
 
-        JsonData games = JsonMapper.ToObject(listDownload.text);
+        List<string[]> games = new List<string[]>();
+        try
+        {
+            JsonData list = JsonMapper.ToObject(listDownload.text);
+            for (int i = 0; i < list.Count; i++)
+                games.Add(new[] { (string)list[i]["package"], (string)list[i]["image"] });
+        }
+        catch (System.Exception e)
+        {
+            // A malformed list counts as a failed download, so loading goes on.
+            Debug.Log("More games: " + e.Message);
+            yield break;
+        }
+
         List<MoreGamePackage> packages = new List<MoreGamePackage>();
-        for (int i = 0; i < games.Count; i++)
+        foreach (string[] game in games)
         {
             MoreGamePackage package = new MoreGamePackage();
-            package.aosPackage = (string)games[i]["package"];
-            WWW imageDownload = new WWW((string)games[i]["image"]);
+            package.aosPackage = game[0];
+            WWW imageDownload = new WWW(game[1]);
             yield return imageDownload;
             package.itemBGTexture = string.IsNullOrEmpty(imageDownload.error) ? imageDownload.texture : null;
             if (!packages.Exists(p => p.aosPackage == package.aosPackage))

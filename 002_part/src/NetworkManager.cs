@@ -177,6 +177,7 @@ public class NetworkManager : MonoBehaviour
 
         int roomVariant = 1;
 
+        UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
         UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
 
         // These room callbacks are assigned rather than added, so each call replaces the previous

@@ -182,14 +182,10 @@ public class PackageShopContainer : MonoBehaviour {
 		                                     VelrovoGoogleIAB.Instance.itemDetailDatase[(string)purchasePackageData.itemId].itemCurrency);
 
 		// When connected, the success popup waits for EndCloudSave, so purchasePackageData must
-		// stay set until then.
+		// stay set until then; EndCloudSave clears it.
 		if (UM_GameServiceManager.Instance.ConnectionSate == UM_ConnectionState.CONNECTED) {
 			PurchasePackageCompleteAddItem ();
 			GameCloudSaveManager.Instance.SaveToCloud (this.gameObject, "EndCloudSave", true);
-
-			// Cleared before EndCloudSave runs, so its popup reads purchasePackageData while it is
-			// null.
-			purchasePackageData = null;
 		} else {
 			
 			PurchasePackageCompleteAddItem();
@@ -240,6 +236,8 @@ public class PackageShopContainer : MonoBehaviour {
 		PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"),
 		                             "[00ff00]" + StringDatabase.GetString("PACKAGE_TITLE_" + purchasePackageData.index) + "[-]\n" + StringDatabase.GetString("UI_BuyDialogSuccess") + " \n" + endCloudSaveResultDesc,
 		                             PopupType.MB_OK);
+
+		purchasePackageData = null;
 	}
 
 	public void PurchasePackageCompleteAddItem() {

@@ -159,7 +159,8 @@ public class PlatformToolsManager : MonoBehaviour {
 		#if UNITY_IOS || UNITY_IPHONE
 		result = FBtools.GetGDPRCountryCode() ? "true" : "false";
 		#elif UNITY_ANDROID && !UNITY_EDITOR
-		AndroidJavaObject telephonyManager = new AndroidJavaObject("android.telephony.TelephonyManager");
+		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject telephonyManager = activity.Call<AndroidJavaObject>("getSystemService", "phone");
 		result = telephonyManager.Call<string>("getNetworkCountryIso");
 		#endif
 		return result;

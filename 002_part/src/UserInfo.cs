@@ -155,10 +155,10 @@ public class UserInfo
                 // Saved at once so the widened array is stored.
                 SaveData();
             }
-            // Checks and sets the UUID on this instance, not on the loaded Common.mainUserInfo.
-            if (userUUID == string.Empty)
+            // A loaded save without a UUID gets one.
+            if (Common.mainUserInfo.userUUID == string.Empty)
             {
-                userUUID = PlatformToolsManager.Instance.GetDeviceUUID();
+                Common.mainUserInfo.userUUID = PlatformToolsManager.Instance.GetDeviceUUID();
             }
         }
 
@@ -300,8 +300,9 @@ public class UserInfo
 
     public System.DateTime GetSaveDateTime()
     {
-        // Zero or less reads as never saved and returns DateTime.MinValue.
-        if (Common.mainUserInfo.saveDate <= 0)
+        // Zero reads as never saved and returns DateTime.MinValue. A local time's binary form is
+        // negative.
+        if (Common.mainUserInfo.saveDate == 0)
         {
             return System.DateTime.MinValue;
         }
@@ -339,11 +340,11 @@ public class UserInfo
     }
 
     /// <summary>
-    /// Like GetSaveDateTime: zero or less means no reward video shown yet.
+    /// Like GetSaveDateTime: zero means no reward video shown yet.
     /// </summary>
     public System.DateTime GetShowRewardVideoTime()
     {
-        if (Common.mainUserInfo.showRewardVideoTime <= 0)
+        if (Common.mainUserInfo.showRewardVideoTime == 0)
         {
             return System.DateTime.MinValue;
         }

@@ -480,8 +480,10 @@ public class WeaponViewContainer : MonoBehaviour
         if (MainLobbyController._instance != null)
         {
             // chargeTargetName was set by OnBuyWeaponButton before its popup. The lobby gets a new
-            // GameObject named after that type.
-            MainLobbyController._instance.OnChargeButton(new GameObject(chargeTargetName.ToString()));
+            // GameObject named after that type, destroyed once the lobby has read its name.
+            GameObject chargeButton = new GameObject(chargeTargetName.ToString());
+            MainLobbyController._instance.OnChargeButton(chargeButton);
+            Destroy(chargeButton);
         }
         else
         {

@@ -134,7 +134,7 @@ public class ZombieMoveController : MonoBehaviour
         {
             defaultSpeed = speed;
         }
-        if (defaultSpeed > 0 && speed <= 0)
+        if (defaultSpeed > 0 && speed != defaultSpeed)
         {
             speed = defaultSpeed;
             ChangeSpeed(speed);
@@ -151,9 +151,11 @@ public class ZombieMoveController : MonoBehaviour
                 walkAnimSpeed = defaultWalkAnimSpeed;
         }
         
-        // OnStart serves as the respawn reset: hp, zone flags and the stop check are reset for the
-        // next wave.
+        // OnStart serves as the respawn reset: hp, zone and hit flags and the stop check are reset
+        // for the next wave.
         tntHitCount = 0;
+        isHitTNT = false;
+        isHitEffect = false;
 		isInShortZone = false;
 		isInLongZone = false;
         isDie = false;

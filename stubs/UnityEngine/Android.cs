@@ -69,6 +69,7 @@ namespace UnityEngine
                 case "getPackageName": return DeviceSettings.packageName;
                 case "getDefault": return new AndroidJavaObject("locale");
                 case "toString": return DeviceSettings.locale;
+                case "getSystemService": return new AndroidJavaObject((string)args[0]);
                 case "getNetworkCountryIso": return DeviceSettings.region;
                 case "getLaunchIntentForPackage": return null;
                 case "getInstallerPackageName": return null;

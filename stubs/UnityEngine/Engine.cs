@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
-        internal bool done;
+        internal bool done, failed;
         internal object wait;
         internal float waitUntil;
         internal int frame = -1;
@@ -27,7 +27,8 @@ namespace UnityEngine
             if (wait is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
             if (wait is WaitForSeconds) return Time.time >= waitUntil - 1e-4f;
-            if (wait is Coroutine) return ((Coroutine)wait).done;
+            // As in Unity, a coroutine that waits on one that threw is never resumed.
+            if (wait is Coroutine) return ((Coroutine)wait).done && !((Coroutine)wait).failed;
             if (wait is AsyncOperation) return ((AsyncOperation)wait).isDone;
             if (wait is CustomYieldInstruction) return !((CustomYieldInstruction)wait).keepWaiting;
             return frame != Time.frameCount;
@@ -41,7 +42,7 @@ namespace UnityEngine
                 IEnumerator top = stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); done = true; return; }
+                catch (Exception e) { Debug.LogException(e); done = failed = true; return; }
                 if (!more)
                 {
                     stack.Pop();
@@ -443,6 +444,11 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour target, string method, float delay)
         {
             invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour target, string method)
+        {
+            invokes.RemoveAll(i => i.target == target && i.method == method);
         }
 
         /// <summary>Runs an action at the start of the next frame (plug-in callbacks arrive this way).</summary>

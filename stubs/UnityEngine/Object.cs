@@ -191,6 +191,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines) c.done = true; }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 
