@@ -184,9 +184,8 @@ public class StagePlayTests
         Engine.Run(0.1f);
         StageController stage = game.stageController;
         stage.isStart = false;
-        ZombieMoveController Spawn(string prefab, int path) { return StagePlayTests.Spawn(stage, prefab, path); }
 
-        ZombieMoveController walker = Spawn("Zombie_0", 0);
+        ZombieMoveController walker = Spawn(stage, "Zombie_0", 0);
         Engine.Step();
         walker.HitBullet(30);
         Assert.Equal(Color.red, walker.zombieObject.GetComponent<SkinnedMeshRenderer>().materials[0].color);
@@ -194,7 +193,7 @@ public class StagePlayTests
         Assert.Equal(Color.white, walker.zombieObject.GetComponent<SkinnedMeshRenderer>().materials[0].color);
         Assert.False(walker.isDie);
 
-        ZombieMoveController revival = Spawn("Zombie_Revival", 1);
+        ZombieMoveController revival = Spawn(stage, "Zombie_Revival", 1);
         Engine.Step();
         revival.HitBullet(100);
         Assert.True(revival.isRevival);
@@ -207,8 +206,8 @@ public class StagePlayTests
         revival.HitBullet(50);
         Assert.True(revival.isDie);
 
-        ZombieMoveController bomb = Spawn("Zombie_Bomb", 0);
-        ZombieMoveController neighbour = Spawn("Zombie_0", 0);
+        ZombieMoveController bomb = Spawn(stage, "Zombie_Bomb", 0);
+        ZombieMoveController neighbour = Spawn(stage, "Zombie_0", 0);
         Engine.Step();
         neighbour.Pause();
         bomb.HitBullet(100);
@@ -216,7 +215,7 @@ public class StagePlayTests
         Assert.Equal(50f, neighbour.hp);
 
         stage.mapGimmickController[1].OnHitGimmick();
-        ZombieMoveController stopped = Spawn("Zombie_0", 1);
+        ZombieMoveController stopped = Spawn(stage, "Zombie_0", 1);
         stopped.transform.position = new Vector3(0, 0, 160);
         Engine.Run(0.1f);
         stage.mapGimmickController[1].mapGimmickObject.gameObject.SetActive(true);
