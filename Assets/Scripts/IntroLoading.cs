@@ -48,7 +48,7 @@ public class IntroLoading : MonoBehaviour
             topRightAnchor.pixelOffset = new Vector2(0, -100);
             BG.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
         }
-        else if((float)Screen.height / (float)Screen.width > 1.7777778f)
+        else if((float)Screen.height / Screen.width > 1.7777778f)
         {            
             uiRoot.fitWidth = true;
             uiRoot.fitHeight = false;

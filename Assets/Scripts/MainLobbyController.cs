@@ -115,7 +115,7 @@ public class MainLobbyController : MonoBehaviour {
 			bottomRightAnchor.pixelOffset = new Vector2(0, 100);
 		} else {
 			//위치조정
-			if( (float)Screen.height / (float)Screen.width > (float)16/(float)9 ) {
+			if( (float)Screen.height / Screen.width > 16f / 9 ) {
 				uiRoot.fitWidth = true;
 				uiRoot.fitHeight = false;
 			} else {

@@ -177,9 +177,9 @@ public class PackageShopContainer : MonoBehaviour {
 
 		// Price and currency come from the store details for this item id; a missing id throws
 		// here.
-		FacebookManager.Instance.LogPurchase("BuyPackage", (string)purchasePackageData.itemId,
-		                                     (float)VelrovoGoogleIAB.Instance.itemDetailDatase[(string)purchasePackageData.itemId].itemPrice,
-		                                     VelrovoGoogleIAB.Instance.itemDetailDatase[(string)purchasePackageData.itemId].itemCurrency);
+		FacebookManager.Instance.LogPurchase("BuyPackage", purchasePackageData.itemId,
+		                                     (float)VelrovoGoogleIAB.Instance.itemDetailDatase[purchasePackageData.itemId].itemPrice,
+		                                     VelrovoGoogleIAB.Instance.itemDetailDatase[purchasePackageData.itemId].itemCurrency);
 
 		// When connected, the success popup waits for EndCloudSave, so purchasePackageData must
 		// stay set until then; EndCloudSave clears it.

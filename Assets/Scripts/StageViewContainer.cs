@@ -100,13 +100,13 @@ public class StageViewContainer : MonoBehaviour
 				// group that shows up again later gets a second page with the same name.
 				if(currentBackgroudObj == null || currentBackgroudObj.name != data.stageGroup.ToString())
 				{
-					currentBackgroudObj = Instantiate((GameObject)Common.ResourceLoad("Prefabs/UI/StageViewBackground", FileType.prefab, true), scrollView.gameObject.transform) as GameObject;
+					currentBackgroudObj = Instantiate((GameObject)Common.ResourceLoad("Prefabs/UI/StageViewBackground", FileType.prefab, true), scrollView.gameObject.transform);
 					currentBackgroudObj.name = data.stageGroup.ToString();
 					// Pages are laid out left to right 720 units apart, the same width used by
 					// every page calculation in this class.
 					currentBackgroudObj.transform.localPosition = new Vector3(720 * localLoopCount, 0.0f, 0.0f);
 					currentBackgroudObj.transform.localScale = Vector3.one;
-                    currentBackgroudObj.GetComponent<UITexture>().mainTexture = Common.ResourceLoad("Graphics/MapLobbyBackground/" + (string)data.mapSceneName, FileType.prefab, true) as Texture;
+                    currentBackgroudObj.GetComponent<UITexture>().mainTexture = Common.ResourceLoad("Graphics/MapLobbyBackground/" + data.mapSceneName, FileType.prefab, true) as Texture;
 
                     UILabel chapterLabel = currentBackgroudObj.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>();
 					chapterLabel.text = "CHAPTER " + ((int)data.stageGroup + 1).ToString();
@@ -114,7 +114,7 @@ public class StageViewContainer : MonoBehaviour
 					++localLoopCount;
 				}
                 
-                GameObject point = Instantiate((GameObject)Common.ResourceLoad("Prefabs/UI/StagePointContainer", FileType.prefab, true), currentBackgroudObj.transform) as GameObject;
+                GameObject point = Instantiate((GameObject)Common.ResourceLoad("Prefabs/UI/StagePointContainer", FileType.prefab, true), currentBackgroudObj.transform);
                 point.name = data.index.ToString();
                 point.transform.localPosition = new Vector3((float)data.stagePointPoz_X, (float)data.stagePointPoz_Y, 0.0f);
                 point.transform.localScale = new Vector3((float)data.stagePointScale, (float)data.stagePointScale, (float)data.stagePointScale);
@@ -137,7 +137,7 @@ public class StageViewContainer : MonoBehaviour
                     Vector3 startPos = stagePoints[i].gameObject.transform.localPosition;
                     Vector3 endPos = stagePoints[i + 1].gameObject.transform.localPosition;
 
-                    GameObject lineObj = Instantiate((GameObject)(Common.ResourceLoad("Prefabs/UI/MapBGLine",FileType.prefab, true)), stagePoints[i].gameObject.transform.parent) as GameObject;
+                    GameObject lineObj = Instantiate((GameObject)(Common.ResourceLoad("Prefabs/UI/MapBGLine",FileType.prefab, true)), stagePoints[i].gameObject.transform.parent);
                     lineObj.transform.localPosition = startPos;
 
                     Vector3 differenceVector = endPos - startPos;
@@ -151,7 +151,7 @@ public class StageViewContainer : MonoBehaviour
                     float _lenght = Vector3.Distance(startPos, endPos) / 20.0f;
                     lineObj.transform.localScale = new Vector3(_lenght, 0.5f, 1);
 
-                    GameObject arrowObj = Instantiate((GameObject)(Common.ResourceLoad("Prefabs/UI/MapBGArrow", FileType.prefab, true)), stagePoints[i].gameObject.transform.parent) as GameObject;
+                    GameObject arrowObj = Instantiate((GameObject)(Common.ResourceLoad("Prefabs/UI/MapBGArrow", FileType.prefab, true)), stagePoints[i].gameObject.transform.parent);
                     arrowObj.transform.localPosition = startPos;
                     // The arrow goes at the midpoint of the path, which overrides the start
                     // position set on the line above.
@@ -207,7 +207,7 @@ public class StageViewContainer : MonoBehaviour
             scrollView.ResetPosition();
             // Drag amount is the page index over the last page index. Example: page 2 of 5 pages
             // gives 2 / 4 = 0.5.
-            scrollView.SetDragAmount( (float)scrollViewCenterIndex / (float)(backgrounds.Count - 1), 0.0f, false);
+            scrollView.SetDragAmount( (float)scrollViewCenterIndex / (backgrounds.Count - 1), 0.0f, false);
 
             if (scrollViewCenterIndex <= 0 && gameObject.transform.Find("Select/Pre").gameObject.activeInHierarchy)
                 gameObject.transform.Find("Select/Pre").gameObject.SetActive(false);

@@ -209,7 +209,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                 this.currentSurvivors[index].transform.Find("Current/ULTRA_AbilityBG").gameObject.SetActive(true);
             }
 
-            this.currentSurvivors[index].transform.Find("Current/Icon").GetComponent<UISprite>().spriteName = (string)survivorCardData.name;
+            this.currentSurvivors[index].transform.Find("Current/Icon").GetComponent<UISprite>().spriteName = survivorCardData.name;
             this.currentSurvivors[index].transform.Find("Current/ShortPer").GetComponent<UILabel>().text = survivorCardData.shortPer.ToString();
             this.currentSurvivors[index].transform.Find("Current/LongPer").GetComponent<UILabel>().text = survivorCardData.longPer.ToString();
             this.currentSurvivors[index].transform.Find("Current/RewardPer").GetComponent<UILabel>().text = survivorCardData.rewardPer.ToString();
@@ -259,7 +259,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                 this.composeSurvivors[index].transform.Find("Current/ULTRA_AbilityBG").gameObject.SetActive(true);
             }
 
-            this.composeSurvivors[index].transform.Find("Current/Icon").GetComponent<UISprite>().spriteName = (string)survivorCardData.name;
+            this.composeSurvivors[index].transform.Find("Current/Icon").GetComponent<UISprite>().spriteName = survivorCardData.name;
             this.composeSurvivors[index].transform.Find("Current/ShortPer").GetComponent<UILabel>().text = survivorCardData.shortPer.ToString();
             this.composeSurvivors[index].transform.Find("Current/LongPer").GetComponent<UILabel>().text = survivorCardData.longPer.ToString();
             this.composeSurvivors[index].transform.Find("Current/RewardPer").GetComponent<UILabel>().text = survivorCardData.rewardPer.ToString();
@@ -794,7 +794,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                 this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/ULTRA_AbilityBG").gameObject.SetActive(true);
             }
 
-            this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/Icon").GetComponent<UISprite>().spriteName = (string)this.selectComposeSurvivorCardData[i].name;
+            this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/Icon").GetComponent<UISprite>().spriteName = this.selectComposeSurvivorCardData[i].name;
             this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/ShortPer").GetComponent<UILabel>().text = this.selectComposeSurvivorCardData[i].shortPer.ToString();
             this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/LongPer").GetComponent<UILabel>().text = this.selectComposeSurvivorCardData[i].longPer.ToString();
             this.composeDisplayPanel.transform.Find("Survivor/Ready_" + (i + 1).ToString() + "/RewardPer").GetComponent<UILabel>().text = this.selectComposeSurvivorCardData[i].rewardPer.ToString();
@@ -951,7 +951,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                         this.composeDisplayPanel.transform.Find("Survivor/Success/ULTRA_AbilityBG").gameObject.SetActive(true);
                     }
 
-                    this.composeDisplayPanel.transform.Find("Survivor/Success/Icon").GetComponent<UISprite>().spriteName = (string)resultCardData.name;
+                    this.composeDisplayPanel.transform.Find("Survivor/Success/Icon").GetComponent<UISprite>().spriteName = resultCardData.name;
                     this.composeDisplayPanel.transform.Find("Survivor/Success/ShortPer").GetComponent<UILabel>().text = resultCardData.shortPer.ToString();
                     this.composeDisplayPanel.transform.Find("Survivor/Success/LongPer").GetComponent<UILabel>().text = resultCardData.longPer.ToString();
                     this.composeDisplayPanel.transform.Find("Survivor/Success/RewardPer").GetComponent<UILabel>().text = resultCardData.rewardPer.ToString();

@@ -380,9 +380,9 @@ public class ZombieMoveController : MonoBehaviour
         // message names are skipped.
         if(_messages.Count == waypoints.Length)
         {
-            for (int b = 0; b < _messages[(int)currentPoint].message.Count; b++)
+            for (int b = 0; b < _messages[currentPoint].message.Count; b++)
             {
-                if (_messages[(int)currentPoint].message[b] == string.Empty) continue;
+                if (_messages[currentPoint].message[b] == string.Empty) continue;
                 switch (_messages[currentPoint].type[b])
                 {
                     case MessageOptions.ValueType.None:
@@ -586,7 +586,7 @@ public class ZombieMoveController : MonoBehaviour
     public void Resume()
     {
 		waiting = false;
-        HOTween.Play((object)transform);
+        HOTween.Play(transform);
         PlayWalk();
     }
     public void ChangeSpeed(float value)

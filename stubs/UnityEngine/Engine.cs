@@ -221,7 +221,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(Object))
             {
                 Transform t = Blank(name, owner.transform);
-                return type == typeof(Transform) ? (Object)t : t.gameObject;
+                return type == typeof(Transform) ? t : t.gameObject;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
