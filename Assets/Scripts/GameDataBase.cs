@@ -241,7 +241,7 @@ public class GameDataBase
             newData.stagePointPoz_X = float.Parse(jsonData["stagePointPoz_X"].ToString());
             newData.stagePointPoz_Y = float.Parse(jsonData["stagePointPoz_Y"].ToString());
             // Add throws on a duplicate index, so each index must be unique within the table.
-            stageDatase.Add((int)newData.index, newData);
+            stageDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["MiniGameData"];
@@ -283,7 +283,7 @@ public class GameDataBase
             newData.zombieCreateDelayTimeMin = (int)jsonData["zombieCreateDelayTimeMin"] / 100f * 100f;
             newData.zombieCreateDelayTimeMax = (int)jsonData["zombieCreateDelayTimeMax"] / 100f * 100f;
             newData.zombieGroupIndex = (int)jsonData["zombieGroupIndex"];
-            infinitiGameDatase.Add((int)newData.index, newData);
+            infinitiGameDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["MultiGameData"];
@@ -300,7 +300,7 @@ public class GameDataBase
             newData.zombieCreateDelayTimeMin = (int)jsonData["zombieCreateDelayTimeMin"] / 100f * 100f;
             newData.zombieCreateDelayTimeMax = (int)jsonData["zombieCreateDelayTimeMax"] / 100f * 100f;
             newData.zombieGroupIndex = (int)jsonData["zombieGroupIndex"];
-            multiGameDatase.Add((int)newData.index, newData);
+            multiGameDatase.Add(newData.index, newData);
         }
 
         stageBonusGold = (int)json["BonusZombie"]["stageBonusGold"];
@@ -319,7 +319,7 @@ public class GameDataBase
             newData.prefName = (string)jsonData["prefab"];
             newData.dieSoundName = (string)jsonData["dieSoundName"];
             newData.probability = (int)jsonData["probability"];
-            zombieGroupDatase.Add((int)newData.index, newData);
+            zombieGroupDatase.Add(newData.index, newData);
         }
 
         multi_AI_ShotDelayTime = float.Parse(json["MultiAIDamageData"]["ShotDelayTime"].ToString());
@@ -381,7 +381,7 @@ public class GameDataBase
             newData.unLockStageIndex = (int)jsonData["unLockStageIndex"];
             newData.disableReloadTime = float.Parse(jsonData["disableReloadTime"].ToString());
             newData.disableReloadCount = (int)jsonData["disableReloadCount"];
-            weaponDatase.Add((int)newData.index, newData);
+            weaponDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["WeaponDistanceData"];
@@ -394,7 +394,7 @@ public class GameDataBase
             newData.shortDamagePer = (int)jsonData["shortDamagePer"];
             newData.mediumDamagePer = (int)jsonData["mediumDamagePer"];
             newData.longDamagePer = (int)jsonData["longDamagePer"];
-            weaponDistanceDatase.Add((int)newData.index, newData);
+            weaponDistanceDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["ShopData"];
@@ -412,7 +412,7 @@ public class GameDataBase
             newData.isShow = (int)jsonData["show"] == 1;
 
             newData.itemId = (string)jsonData["item_id"];
-            shopDatase.Add((int)newData.index, newData);
+            shopDatase.Add(newData.index, newData);
         }
 
         // This logs the whole data file on every load.
@@ -436,7 +436,7 @@ public class GameDataBase
             newData.purchasePossibleCount = (int)jsonData["purchasePossibleCount"];
             // Unlike the isPackage and show flags, here any non-zero value counts as true.
             newData.isNonConsume = (int)jsonData["isNonConsume"] != 0;
-            packageDatase.Add((int)newData.index, newData);
+            packageDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["EtcShopData"];
@@ -450,7 +450,7 @@ public class GameDataBase
             newData.gold = (int)jsonData["gold"];
             newData.dia = (int)jsonData["dia"];
             newData.count = (int)jsonData["count"];
-            etcShopDatase.Add((int)newData.index, newData);
+            etcShopDatase.Add(newData.index, newData);
         }
         inGameTNTBuyPrice = (int)json["InGameTNTPriceData"]["inGameTNTBuyPrice"];
         inGameTNTBuyUpPrice = (int)json["InGameTNTPriceData"]["inGameTNTBuyUpPrice"];
@@ -489,7 +489,7 @@ public class GameDataBase
             newData.index = (int)jsonData["index"];
             newData.rareType = EnumUtil<SurvivorCardRareType>.Parse((string)jsonData["type"]);
             newData.per = (int)jsonData["per"];
-            survivorGachaDatase.Add((int)newData.index, newData);
+            survivorGachaDatase.Add(newData.index, newData);
         }
 
         jsonArray = json["SurvivorCardData"];
@@ -509,7 +509,7 @@ public class GameDataBase
             newData.isPackage = (int)jsonData["isPackage"] == 1;
             // Each card is also put into a per-rarity list in file order. A rarity other than
             // NORMAL, GOLD or ULTRA stays in the dictionary only.
-            survivorCardDatase.Add((int)newData.index, newData);
+            survivorCardDatase.Add(newData.index, newData);
 
             if (newData.rareType == SurvivorCardRareType.NORMAL)
                 survivorCardDatase_Normal.Add(newData);
@@ -530,7 +530,7 @@ public class GameDataBase
             newData.clearTime = (int)jsonData["ClearTime"];
             newData.defenseIdleTime = (int)jsonData["DefenseIdleTime"];
             newData.defenseDelayTime = (int)jsonData["DefenseDelayTime"];
-            multiBossDatase.Add((int)newData.index, newData);
+            multiBossDatase.Add(newData.index, newData);
         }
 
         Debug.Log("Load start. (AchievementData)");
@@ -599,8 +599,8 @@ public class GameDataBase
         // 0-based keys as GetStageData. An empty table returns 0.
         for(int i = 0; i<stageDatase.Count; i++)
         {
-            if ((int)stageDatase[i].stageGroup > maxStageGroupIndex)
-                maxStageGroupIndex = (int)stageDatase[i].stageGroup;
+            if (stageDatase[i].stageGroup > maxStageGroupIndex)
+                maxStageGroupIndex = stageDatase[i].stageGroup;
         }
 
         return maxStageGroupIndex;
@@ -629,7 +629,7 @@ public class GameDataBase
         // never null.
         for(int i = 0; i< zombieGroupDatase.Count; i++)
         {
-            if ((int)zombieGroupDatase[i].groupIndex == groupIndex)
+            if (zombieGroupDatase[i].groupIndex == groupIndex)
             {
                 ZombieGroupData groupData = new ZombieGroupData();
                 groupData.index = zombieGroupDatase[i].index;

@@ -264,7 +264,7 @@ public class InGameController : MonoBehaviour
     {
         yield return new WaitForSeconds(resultDelay);
         UserInfo userInfo = Common.mainUserInfo;
-        int rewardGold = GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti ? 0 : (int)Common.nowStageData.failRewardGold;
+        int rewardGold = GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti ? 0 : Common.nowStageData.failRewardGold;
         if (GameManager.Instance.gamePlayMode == GamePlayMode.Infiniti && totalScore > userInfo.infinitiModeBestScore)
             userInfo.infinitiModeBestScore = totalScore;
 

@@ -143,7 +143,7 @@ public class LobbyMultiViewContainer : MonoBehaviour
 		
 		player_Icon[0].mainTexture = Common.ResourceLoad("Graphics/Texture/man_icon_blue", FileType.prefab) as Texture;
 		
-		player_flag[0].spriteName = CountryCodeDatabase.GetNationalFlagName((string)Common.mainUserInfo.countryCode);
+		player_flag[0].spriteName = CountryCodeDatabase.GetNationalFlagName(Common.mainUserInfo.countryCode);
 		// Slots 1 to 3 are rivals, and each starts with the red placeholder icon and no name or
 		// flag.
 		for( int i = 1; i <= 3; i++ )	{
@@ -483,7 +483,7 @@ public class LobbyMultiViewContainer : MonoBehaviour
 				   !player_flag[i + 1].gameObject.activeInHierarchy &&
 				   Common.rivalUserInfo[i].countryCode != string.Empty ) {
 					player_flag[i + 1].gameObject.SetActive(true);
-					player_flag[i + 1].spriteName = CountryCodeDatabase.GetNationalFlagName((string)Common.rivalUserInfo[i].countryCode);
+					player_flag[i + 1].spriteName = CountryCodeDatabase.GetNationalFlagName(Common.rivalUserInfo[i].countryCode);
 				}
 			}
 		}
@@ -658,7 +658,7 @@ public class LobbyMultiViewContainer : MonoBehaviour
 		player_Icon[1].mainTexture = NetworkManager.Instance.rivalPlayer[0].BigPhoto;
 		
 		player_flag[1].gameObject.SetActive(true);
-		player_flag[1].spriteName = CountryCodeDatabase.GetNationalFlagName((string)Common.rivalUserInfo[0].countryCode);
+		player_flag[1].spriteName = CountryCodeDatabase.GetNationalFlagName(Common.rivalUserInfo[0].countryCode);
 		
 		roomStatusLabel.text = StringDatabase.GetString("UI_MultiWaitingStartTitle");
 

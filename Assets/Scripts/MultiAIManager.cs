@@ -130,13 +130,13 @@ public class MultiAIManager : MonoBehaviour
             // The AI is always rival slot 0. A 1-in-31 roll costs it 1 to 10 HP, and
             // Common.rivalUserInfo[0] must already be filled.
             UserInfo userInfo = Common.rivalUserInfo[0];
-            userInfo.currentHP = (int)userInfo.currentHP - infectionHP;
-            if ((int)Common.rivalUserInfo[0].currentHP <= 0)
+            userInfo.currentHP = userInfo.currentHP - infectionHP;
+            if (Common.rivalUserInfo[0].currentHP <= 0)
             {
                 // The end-game flag for rival slot 0 is isPlayerEndGame[1].
                 NetworkManager.Instance.isPlayerEndGame[1] = true;
             }
-            Common.InGameController.multiTopViewContainer.UpdatePlayerHP(NetworkManager.Instance.rivalPlayer[0].DisplayName, infectionHP, (int)Common.rivalUserInfo[0].currentHP);
+            Common.InGameController.multiTopViewContainer.UpdatePlayerHP(NetworkManager.Instance.rivalPlayer[0].DisplayName, infectionHP, Common.rivalUserInfo[0].currentHP);
         }
     }
 

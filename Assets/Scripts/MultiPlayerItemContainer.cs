@@ -50,7 +50,7 @@ public class MultiPlayerItemContainer : MonoBehaviour {
 		}
 
 		// Truncates the stored HP toward zero, so a fractional value such as 99.7 shows as 99.
-		this.currentHP = (int)playerUserinfo.currentHP;
+		this.currentHP = playerUserinfo.currentHP;
 		playerHP.text = this.currentHP.ToString("#,##0");
 
 		if (player != null && player.BigPhoto != null) {

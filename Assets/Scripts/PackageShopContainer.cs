@@ -48,7 +48,7 @@ public class PackageShopContainer : MonoBehaviour {
 
 		int pcount = 0;
 		for(int j = 0; j < GameDataBase.GetInstance().packageDatase.Count; j++) {
-			if (Common.mainUserInfo.package[(int)GameDataBase.GetInstance().packageDatase[j].index]) {
+			if (Common.mainUserInfo.package[GameDataBase.GetInstance().packageDatase[j].index]) {
 				pcount++;
 			}
 		}
@@ -100,7 +100,7 @@ public class PackageShopContainer : MonoBehaviour {
 		for(int i = 0; i < GameDataBase.GetInstance().packageDatase.Count; i++) {
 			// Skips hidden bundles and ones already bought; when none are left the shop closes.
 			if (!GameDataBase.GetInstance().packageDatase[i].isShow ||
-			    Common.mainUserInfo.package[(int)GameDataBase.GetInstance().packageDatase[i].index]) {
+			    Common.mainUserInfo.package[GameDataBase.GetInstance().packageDatase[i].index]) {
 				continue;
 			}
 
@@ -155,7 +155,7 @@ public class PackageShopContainer : MonoBehaviour {
 		}
 
 		// Already bought: rebuild the list and tell the user rather than charging again.
-		if (Common.mainUserInfo.package[(int)purchasePackageData.index]) {
+		if (Common.mainUserInfo.package[purchasePackageData.index]) {
             SetPackageShop();
             PopupDialogController.Create(StringDatabase.GetString("UI_DialogTitleMessage"), StringDatabase.GetString("UI_ReBuyPackageDesc"), PopupType.MB_OK);
 			return;
@@ -242,21 +242,21 @@ public class PackageShopContainer : MonoBehaviour {
 
 	public void PurchasePackageCompleteAddItem() {
 		// The owned flag is set first so a rebuilt list no longer offers this bundle.
-		Common.mainUserInfo.package[(int)purchasePackageData.index] = true;
+		Common.mainUserInfo.package[purchasePackageData.index] = true;
 
 		if (purchasePackageData.goldvalue > 0) {
-			Common.mainUserInfo.SetUserGold((int)purchasePackageData.goldvalue, "PackageShopGold_" + purchasePackageData.index);
+			Common.mainUserInfo.SetUserGold(purchasePackageData.goldvalue, "PackageShopGold_" + purchasePackageData.index);
 		}
 		if (purchasePackageData.cashvalue > 0) {
-			Common.mainUserInfo.SetUserCash((int)purchasePackageData.cashvalue, "PackageShopCash_" + purchasePackageData.index);
+			Common.mainUserInfo.SetUserCash(purchasePackageData.cashvalue, "PackageShopCash_" + purchasePackageData.index);
 		}
 		if (purchasePackageData.weaponvalue > 0) {
-			Common.mainUserInfo.BuyPackageItem(ItemType.Weapon, (int)purchasePackageData.weaponvalue, 1);
+			Common.mainUserInfo.BuyPackageItem(ItemType.Weapon, purchasePackageData.weaponvalue, 1);
 		}
 		if (purchasePackageData.tntvalue > 0) {
 			// TNT is granted by count with item index 0; the weapon is granted by index with count
 			// 1.
-			Common.mainUserInfo.BuyPackageItem(ItemType.TNT, 0, (int)purchasePackageData.tntvalue);
+			Common.mainUserInfo.BuyPackageItem(ItemType.TNT, 0, purchasePackageData.tntvalue);
 		}
 
 		if (MainLobbyController._instance.packageShopContainer != null) {

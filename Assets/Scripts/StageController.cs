@@ -98,7 +98,7 @@ public class StageController : MonoBehaviour
     {
         this.stageData = stageData;
 
-        if (Common.mainUserInfo.isClearStageTuto == false && (int)stageData.index == 0 && GameManager.Instance.gamePlayMode == GamePlayMode.None)
+        if (Common.mainUserInfo.isClearStageTuto == false && stageData.index == 0 && GameManager.Instance.gamePlayMode == GamePlayMode.None)
         {
             isTutorial = true;
         }
@@ -195,7 +195,7 @@ public class StageController : MonoBehaviour
 
         // The tutorial zombie adds one to the live count, is placed by hand, and does not call
         // StartMove. Map gimmicks stay hidden until isStageTutorialClear.
-        if (isTutorial && (int)stageData.index == 0 && GameManager.Instance.gamePlayMode == GamePlayMode.None)
+        if (isTutorial && stageData.index == 0 && GameManager.Instance.gamePlayMode == GamePlayMode.None)
         {
             currentLiveZombie = currentLiveZombie + 1;
 
@@ -486,7 +486,7 @@ public class StageController : MonoBehaviour
             InfinitiGameData temp_infinitiGameData = new InfinitiGameData();
             temp_infinitiGameData = GameDataBase.GetInstance().infinitiGameDatase[infinitiModeWaveIndex];
             zombieGroupDatas = GameDataBase.GetInstance().GetZombieGroupDatas(temp_infinitiGameData.zombieGroupIndex);
-            currentLiveZombie = (int)temp_infinitiGameData.zombieCount;
+            currentLiveZombie = temp_infinitiGameData.zombieCount;
             this.zombieCreateCount = temp_infinitiGameData.zombieCount;
             this.zombieCreateDelayTime_Min = temp_infinitiGameData.zombieCreateDelayTimeMin;
             this.zombieCreateDelayTime_Max = temp_infinitiGameData.zombieCreateDelayTimeMax;

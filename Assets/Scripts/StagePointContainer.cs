@@ -20,7 +20,7 @@ public class StagePointContainer : MonoBehaviour
     {
         lockObject.SetActive(isLock);
         stageNumberLabel.gameObject.SetActive(!isLock);
-        stageNumberLabel.text = ((int)stageData.index + 1).ToString();
+        stageNumberLabel.text = (stageData.index + 1).ToString();
         medalSprite.gameObject.SetActive(!isLock && medalType != MedalType.Size);
         medalSprite.spriteName = medalType == MedalType.Size ? string.Empty : medalType.ToString();
     }

@@ -44,20 +44,20 @@ public class StageViewContainer : MonoBehaviour
     public void ResetViewContainer()
     {
         scrollViewCenterIndex = 0;
-        StageData clearedData = GameDataBase.GetInstance().GetStageData((int)Common.mainUserInfo.currentStageIndex);
+        StageData clearedData = GameDataBase.GetInstance().GetStageData(Common.mainUserInfo.currentStageIndex);
         if (isInitContainer)
         {    
             foreach (var stagePoint in stagePoints)
-                stagePoint.RefrashStagePoint((int)stagePoint.stageData.index > (int)Common.mainUserInfo.currentStageIndex , Common.mainUserInfo.currentMedalTypes[(int)stagePoint.stageData.index]);
+                stagePoint.RefrashStagePoint(stagePoint.stageData.index > Common.mainUserInfo.currentStageIndex , Common.mainUserInfo.currentMedalTypes[stagePoint.stageData.index]);
 
             if (clearedData != null)
-                scrollViewCenterIndex = (int)clearedData.stageGroup;
+                scrollViewCenterIndex = clearedData.stageGroup;
             else
                 scrollViewCenterIndex = backgrounds.Count;
 
             // currentStageIndex equal to the stage count means all stages are cleared. Example: 50
             // stages and index 50 centers on page 4.
-            if ((int)Common.mainUserInfo.currentStageIndex >= GameDataBase.GetInstance().stageDatase.Count)
+            if (Common.mainUserInfo.currentStageIndex >= GameDataBase.GetInstance().stageDatase.Count)
                 scrollViewCenterIndex--;
 
             scrollView.gameObject.GetComponent<UICenterOnChild>().CenterOn(backgrounds[scrollViewCenterIndex].gameObject.transform);
@@ -69,7 +69,7 @@ public class StageViewContainer : MonoBehaviour
                 gameObject.transform.Find("Select/Pre").gameObject.SetActive(true);
                 gameObject.transform.Find("Select/Next").gameObject.SetActive(false);
             }
-            else if ((int)Common.mainUserInfo.currentStageIndex < 10)
+            else if (Common.mainUserInfo.currentStageIndex < 10)
             {
                 gameObject.transform.Find("Select/Pre").gameObject.SetActive(false);
                 gameObject.transform.Find("Select/Next").gameObject.SetActive(true);
@@ -93,7 +93,7 @@ public class StageViewContainer : MonoBehaviour
             foreach (var stageData in stageDatase)
             {
 				StageData data = stageData.Value;
-                int stageDateIndex = (int)(data.index);
+                int stageDateIndex = data.index;
                 
 				// A new page starts whenever the stage group changes between consecutive entries.
 				// Stages of one chapter must therefore come out of the dictionary together; a
@@ -109,19 +109,19 @@ public class StageViewContainer : MonoBehaviour
                     currentBackgroudObj.GetComponent<UITexture>().mainTexture = Common.ResourceLoad("Graphics/MapLobbyBackground/" + data.mapSceneName, FileType.prefab, true) as Texture;
 
                     UILabel chapterLabel = currentBackgroudObj.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>();
-					chapterLabel.text = "CHAPTER " + ((int)data.stageGroup + 1).ToString();
+					chapterLabel.text = "CHAPTER " + (data.stageGroup + 1).ToString();
 					backgrounds.Add(currentBackgroudObj);
 					++localLoopCount;
 				}
                 
                 GameObject point = Instantiate((GameObject)Common.ResourceLoad("Prefabs/UI/StagePointContainer", FileType.prefab, true), currentBackgroudObj.transform);
                 point.name = data.index.ToString();
-                point.transform.localPosition = new Vector3((float)data.stagePointPoz_X, (float)data.stagePointPoz_Y, 0.0f);
-                point.transform.localScale = new Vector3((float)data.stagePointScale, (float)data.stagePointScale, (float)data.stagePointScale);
+                point.transform.localPosition = new Vector3(data.stagePointPoz_X, data.stagePointPoz_Y, 0.0f);
+                point.transform.localScale = new Vector3(data.stagePointScale, data.stagePointScale, data.stagePointScale);
                 UIHelper.AddOnClickEventForNGUI(this, point.GetComponent<UIButton>(), "OnSelectedStage", point);
 
                 StagePointContainer stagePoint = point.GetComponent<StagePointContainer>();
-                stagePoint.SetStagePoint(data, (int)data.index > (int)Common.mainUserInfo.currentStageIndex, Common.mainUserInfo.currentMedalTypes[stageDateIndex]);
+                stagePoint.SetStagePoint(data, data.index > Common.mainUserInfo.currentStageIndex, Common.mainUserInfo.currentMedalTypes[stageDateIndex]);
                 stagePoints[stageDateIndex] = point.GetComponent<StagePointContainer>();
                 index++;
             }
@@ -132,7 +132,7 @@ public class StageViewContainer : MonoBehaviour
             {
                 // A path is drawn only between consecutive stages of the same chapter, so no line
                 // crosses from one page to another.
-                if (stagePoints.Length > i + 1 && (int)stagePoints[i].stageData.stageGroup == (int)stagePoints[i + 1].stageData.stageGroup)
+                if (stagePoints.Length > i + 1 && stagePoints[i].stageData.stageGroup == stagePoints[i + 1].stageData.stageGroup)
                 {
                     Vector3 startPos = stagePoints[i].gameObject.transform.localPosition;
                     Vector3 endPos = stagePoints[i + 1].gameObject.transform.localPosition;
@@ -160,7 +160,7 @@ public class StageViewContainer : MonoBehaviour
 
                     // i also equals the stage index, so paths leaving stages the player has
                     // already passed are drawn in the cleared style.
-                    if (i < (int)Common.mainUserInfo.currentStageIndex)
+                    if (i < Common.mainUserInfo.currentStageIndex)
                     {
                         lineObj.transform.Find("Clear").gameObject.SetActive(true);
                         lineObj.transform.Find("Stage").gameObject.SetActive(false);
@@ -197,11 +197,11 @@ public class StageViewContainer : MonoBehaviour
             }
 
             if (clearedData != null)
-                scrollViewCenterIndex = (int)clearedData.stageGroup;
+                scrollViewCenterIndex = clearedData.stageGroup;
             else
                 scrollViewCenterIndex = backgrounds.Count;
             
-            if ((int)Common.mainUserInfo.currentStageIndex >= GameDataBase.GetInstance().stageDatase.Count)
+            if (Common.mainUserInfo.currentStageIndex >= GameDataBase.GetInstance().stageDatase.Count)
                 scrollViewCenterIndex--;
 
             scrollView.ResetPosition();
@@ -304,20 +304,20 @@ public class StageViewContainer : MonoBehaviour
         }
         
         // MedalType.Size stands for "no medal earned", which hides the medal sprite.
-        if(Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] == MedalType.Size)
+        if(Common.mainUserInfo.currentMedalTypes[selectedStageData.index] == MedalType.Size)
             stageInfoPopup.transform.Find("TopBG/LastMedalSprite").gameObject.SetActive(false);
         else
         {
             // Sprite names must match the MedalType member names.
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite").GetComponent<UISprite>().spriteName = Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index].ToString();
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite").GetComponent<UISprite>().spriteName = Common.mainUserInfo.currentMedalTypes[selectedStageData.index].ToString();
             stageInfoPopup.transform.Find("TopBG/LastMedalSprite").gameObject.SetActive(true);
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/GoldRay").gameObject.SetActive(Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] == MedalType.Mark_GoldSkull);
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/GoldRay").gameObject.SetActive(Common.mainUserInfo.currentMedalTypes[selectedStageData.index] == MedalType.Mark_GoldSkull);
             // The white ray shows for every medal value of 1 or more, and the gold ray only for
             // Mark_GoldSkull.
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/WhiteRay").gameObject.SetActive((int)Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] >= 1);
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/WhiteRay").gameObject.SetActive((int)Common.mainUserInfo.currentMedalTypes[selectedStageData.index] >= 1);
         }
         
-        stageInfoPopup.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>().text = "STAGE " + ((int)selectedStageData.index + 1).ToString();
+        stageInfoPopup.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>().text = "STAGE " + (selectedStageData.index + 1).ToString();
         // Index 2 is the gold tier, 1 silver and 0 bronze. "#,#" groups thousands, for example
         // 12345 becomes "12,345".
         stageInfoPopup.transform.Find("Grid/Gold/ScoreLabel").GetComponent<UILabel>().text = selectedStageData.score2.ToString("#,#");
@@ -340,10 +340,10 @@ public class StageViewContainer : MonoBehaviour
         int stageIndex = 0;
         // Once every stage is cleared, currentStageIndex equals the count; quick start then falls
         // back to the last stage.
-        if (GameDataBase.GetInstance().stageDatase.Count == (int)Common.mainUserInfo.currentStageIndex)
+        if (GameDataBase.GetInstance().stageDatase.Count == Common.mainUserInfo.currentStageIndex)
             stageIndex = GameDataBase.GetInstance().stageDatase.Count - 1;
         else
-            stageIndex = (int)Common.mainUserInfo.currentStageIndex;
+            stageIndex = Common.mainUserInfo.currentStageIndex;
 
         selectedStageData = GameDataBase.GetInstance().stageDatase[stageIndex];
         if (selectedStageData == null)
@@ -352,17 +352,17 @@ public class StageViewContainer : MonoBehaviour
             return;
         }
 
-        if (Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] == MedalType.Size)
+        if (Common.mainUserInfo.currentMedalTypes[selectedStageData.index] == MedalType.Size)
             stageInfoPopup.transform.Find("TopBG/LastMedalSprite").gameObject.SetActive(false);
         else
         {
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite").GetComponent<UISprite>().spriteName = Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index].ToString();
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite").GetComponent<UISprite>().spriteName = Common.mainUserInfo.currentMedalTypes[selectedStageData.index].ToString();
             stageInfoPopup.transform.Find("TopBG/LastMedalSprite").gameObject.SetActive(true);
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/GoldRay").gameObject.SetActive(Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] == MedalType.Mark_GoldSkull);
-            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/WhiteRay").gameObject.SetActive((int)Common.mainUserInfo.currentMedalTypes[(int)selectedStageData.index] >= 1);
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/GoldRay").gameObject.SetActive(Common.mainUserInfo.currentMedalTypes[selectedStageData.index] == MedalType.Mark_GoldSkull);
+            stageInfoPopup.transform.Find("TopBG/LastMedalSprite/WhiteRay").gameObject.SetActive((int)Common.mainUserInfo.currentMedalTypes[selectedStageData.index] >= 1);
         }
 
-        stageInfoPopup.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>().text = "STAGE " + ((int)selectedStageData.index + 1).ToString();
+        stageInfoPopup.transform.Find("TopBG/TitleBG/Label").GetComponent<UILabel>().text = "STAGE " + (selectedStageData.index + 1).ToString();
         stageInfoPopup.transform.Find("Grid/Gold/ScoreLabel").GetComponent<UILabel>().text = selectedStageData.score2.ToString("#,#");
         stageInfoPopup.transform.Find("Grid/Silver/ScoreLabel").GetComponent<UILabel>().text = selectedStageData.score1.ToString("#,#");
         stageInfoPopup.transform.Find("Grid/Bronze/ScoreLabel").GetComponent<UILabel>().text = selectedStageData.score0.ToString("#,#");

@@ -128,9 +128,9 @@ public class SurvivorsViewContainer : MonoBehaviour
             for (int i = 0; i < this.currentSurvivors.Length; i++)
             {
                 // A value of -1 marks an empty equipped slot; any other value is a card index.
-                if ((int)Common.mainUserInfo.currentSurvivors[i] > -1)
+                if (Common.mainUserInfo.currentSurvivors[i] > -1)
                 {
-                    userCurrentSurvivorCardData[i] = GameDataBase.GetInstance().GetSurvivorCardData((int)Common.mainUserInfo.currentSurvivors[i]);
+                    userCurrentSurvivorCardData[i] = GameDataBase.GetInstance().GetSurvivorCardData(Common.mainUserInfo.currentSurvivors[i]);
                 }
                 else
                 {
@@ -286,9 +286,9 @@ public class SurvivorsViewContainer : MonoBehaviour
             // Equipped cards are added first so they lead the list.
             for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
             {
-                if ((int)Common.mainUserInfo.currentSurvivors[i] > -1)
+                if (Common.mainUserInfo.currentSurvivors[i] > -1)
                 {
-                    this.userCurrentSurvivorCardData[i] = GameDataBase.GetInstance().GetSurvivorCardData((int)Common.mainUserInfo.currentSurvivors[i]);
+                    this.userCurrentSurvivorCardData[i] = GameDataBase.GetInstance().GetSurvivorCardData(Common.mainUserInfo.currentSurvivors[i]);
                     GameObject obj = Instantiate(Common.ResourceLoad("Prefabs/UI/SurvivorsViewItemContainer", FileType.prefab, true), this.grid.gameObject.transform) as GameObject;
                     obj.name = "0";
                     obj.GetComponent<SurvivorsViewItemContainer>().SetItem(this.userCurrentSurvivorCardData[i], this.OnClickItem);
@@ -304,15 +304,15 @@ public class SurvivorsViewContainer : MonoBehaviour
 
                 // Only cards with a positive owned count are listed. Equipped ones were added
                 // above and are skipped here so each card appears once.
-                if ((int) Common.mainUserInfo.survivors[i] > 0)
+                if (Common.mainUserInfo.survivors[i] > 0)
                 {
                     // This check assumes exactly six equipped slots.
-                    if ((int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[0] ||
-                        (int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[1] ||
-                        (int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[2] ||
-                        (int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[3] ||
-                        (int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[4] ||
-                        (int) survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[5])
+                    if (survivorCardData.index == Common.mainUserInfo.currentSurvivors[0] ||
+                        survivorCardData.index == Common.mainUserInfo.currentSurvivors[1] ||
+                        survivorCardData.index == Common.mainUserInfo.currentSurvivors[2] ||
+                        survivorCardData.index == Common.mainUserInfo.currentSurvivors[3] ||
+                        survivorCardData.index == Common.mainUserInfo.currentSurvivors[4] ||
+                        survivorCardData.index == Common.mainUserInfo.currentSurvivors[5])
                     {
                         continue;
                     }
@@ -343,7 +343,7 @@ public class SurvivorsViewContainer : MonoBehaviour
 
                 for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
                 {
-                    if ((int) Common.mainUserInfo.currentSurvivors[i] > -1)
+                    if (Common.mainUserInfo.currentSurvivors[i] > -1)
                     {
                         max ++;
                     }
@@ -353,7 +353,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                 {
                     for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
                     {
-                        if (object1.survivorCardData.index == (int) Common.mainUserInfo.currentSurvivors[i])
+                        if (object1.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
                         {
                             checkCount++;
                             object1.gameObject.SetActive(false);
@@ -385,7 +385,7 @@ public class SurvivorsViewContainer : MonoBehaviour
             int currentCount = 0;
             for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
             {
-                if ((int)Common.mainUserInfo.currentSurvivors[i] > -1)
+                if (Common.mainUserInfo.currentSurvivors[i] > -1)
                 {
                     currentCount++;
                 }
@@ -395,7 +395,7 @@ public class SurvivorsViewContainer : MonoBehaviour
             {
                 for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
                 {
-                    if (object1.survivorCardData.index == (int)Common.mainUserInfo.currentSurvivors[i])
+                    if (object1.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
                     {
                         checkCount ++;
 
@@ -447,7 +447,7 @@ public class SurvivorsViewContainer : MonoBehaviour
         }
 
         // This runs after every list refresh until the tutorial is marked cleared.
-        if (!(bool)Common.mainUserInfo.isClearSurvivorTuto)
+        if (!Common.mainUserInfo.isClearSurvivorTuto)
         {
             ShowTutorial();
         }
@@ -547,7 +547,7 @@ public class SurvivorsViewContainer : MonoBehaviour
 
             for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
             {
-                if ((int)Common.mainUserInfo.currentSurvivors[i] == (int)this.selectSurvivorCardData.index)
+                if (Common.mainUserInfo.currentSurvivors[i] == this.selectSurvivorCardData.index)
                 {
                     isEquip = true;
                     break;
@@ -602,7 +602,7 @@ public class SurvivorsViewContainer : MonoBehaviour
         }
 
         // Only cards with an owned count above zero can be equipped.
-        if ((int)Common.mainUserInfo.survivors[(int)this.selectSurvivorCardData.index] == 0 || (int)Common.mainUserInfo.survivors[(int)this.selectSurvivorCardData.index] <= 0)
+        if (Common.mainUserInfo.survivors[this.selectSurvivorCardData.index] == 0 || Common.mainUserInfo.survivors[this.selectSurvivorCardData.index] <= 0)
         {
             return;
         }
@@ -613,7 +613,7 @@ public class SurvivorsViewContainer : MonoBehaviour
 
         for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
         {
-            if ((int)Common.mainUserInfo.currentSurvivors[i] < 0)
+            if (Common.mainUserInfo.currentSurvivors[i] < 0)
             {
                 this.selectCurrentSlotNo = i;
                 break;
@@ -647,7 +647,7 @@ public class SurvivorsViewContainer : MonoBehaviour
             return;
         }
 
-        if ((int)Common.mainUserInfo.survivors[(int)this.selectSurvivorCardData.index] == 0 || (int)Common.mainUserInfo.survivors[(int)this.selectSurvivorCardData.index] <= 0)
+        if (Common.mainUserInfo.survivors[this.selectSurvivorCardData.index] == 0 || Common.mainUserInfo.survivors[this.selectSurvivorCardData.index] <= 0)
         {
             return;
         }
@@ -715,7 +715,7 @@ public class SurvivorsViewContainer : MonoBehaviour
         }
 
         // Gold equal to the price is enough; only a shortfall opens the charge prompt.
-        if (GameDataBase.GetInstance().survivorComposePrice > (int)Common.mainUserInfo.gold)
+        if (GameDataBase.GetInstance().survivorComposePrice > Common.mainUserInfo.gold)
         {
             // The last string before the empty strings names a method on this object that the
             // popup calls by name. BuyCompose and OnCharge must keep these exact names.
@@ -880,7 +880,7 @@ public class SurvivorsViewContainer : MonoBehaviour
                 for (int i = 0; i < survivorCardDatase.Count; i ++)
                 {
                     if (survivorCardDatase[i].rareType == selectRareType
-                        && Common.mainUserInfo.survivors[(int)survivorCardDatase[i].index] <= 0)
+                        && Common.mainUserInfo.survivors[survivorCardDatase[i].index] <= 0)
                         selectSurvivorComposeCardDatase.Add(survivorCardDatase[i]);
                     
                     checkCnt ++;
@@ -905,11 +905,11 @@ public class SurvivorsViewContainer : MonoBehaviour
                     // The order is: grant the new card, zero the two inputs, then take the gold.
                     // All three happen before the animation starts, so closing the screen
                     // mid-animation does not undo the merge.
-                    Common.mainUserInfo.BuyItem(ItemType.Survivor, (int) resultCardData.index, 1);
+                    Common.mainUserInfo.BuyItem(ItemType.Survivor, resultCardData.index, 1);
                     // Merging clears the owned count outright (0), not by one, whatever count the
                     // user held.
-                    Common.mainUserInfo.survivors[(int) this.selectComposeSurvivorCardData[0].index] = 0;
-                    Common.mainUserInfo.survivors[(int) this.selectComposeSurvivorCardData[1].index] = 0;
+                    Common.mainUserInfo.survivors[this.selectComposeSurvivorCardData[0].index] = 0;
+                    Common.mainUserInfo.survivors[this.selectComposeSurvivorCardData[1].index] = 0;
                     // The price is negated so that SetUserGold subtracts it.
                     Common.mainUserInfo.SetUserGold(GameDataBase.GetInstance().survivorComposePrice * -1, "SurvivorCompose");
                     MainLobbyController._instance.UpdateUserInfo();
@@ -1002,8 +1002,8 @@ public class SurvivorsViewContainer : MonoBehaviour
             {
                 // Failed roll: both inputs are consumed and the price is charged, but no card is
                 // granted.
-                Common.mainUserInfo.survivors[(int)this.selectComposeSurvivorCardData[0].index] = 0;
-                Common.mainUserInfo.survivors[(int)this.selectComposeSurvivorCardData[1].index] = 0;
+                Common.mainUserInfo.survivors[this.selectComposeSurvivorCardData[0].index] = 0;
+                Common.mainUserInfo.survivors[this.selectComposeSurvivorCardData[1].index] = 0;
                 Common.mainUserInfo.SetUserGold(GameDataBase.GetInstance().survivorComposePrice * -1, "SurvivorCompose");
                 MainLobbyController._instance.UpdateUserInfo();
                 this.selectTapButton = null;
@@ -1160,7 +1160,7 @@ public class SurvivorsViewContainer : MonoBehaviour
 
         // SetList only calls this while the tutorial is not cleared, so the cancel buttons are
         // hidden on that first run.
-        if (!(bool)Common.mainUserInfo.isClearSurvivorTuto)
+        if (!Common.mainUserInfo.isClearSurvivorTuto)
         {
             this.tutoPopup1.transform.Find("Grid/CancelButton").gameObject.SetActive(false);
             this.tutoPopup2.transform.Find("Grid/CancelButton").gameObject.SetActive(false);
@@ -1225,7 +1225,7 @@ public class SurvivorsViewContainer : MonoBehaviour
         tutoPopup4.SetActive(false);
 
         // The flag is saved once. After that, SetList no longer opens the tutorial.
-        if (!(bool)Common.mainUserInfo.isClearSurvivorTuto)
+        if (!Common.mainUserInfo.isClearSurvivorTuto)
         {
             Common.mainUserInfo.isClearSurvivorTuto = true;
             Common.mainUserInfo.SaveData();

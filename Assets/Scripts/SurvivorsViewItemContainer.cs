@@ -109,7 +109,7 @@ public class SurvivorsViewItemContainer: MonoBehaviour
     {
         for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
         {
-            if (this.survivorCardData.index == ((int)Common.mainUserInfo.currentSurvivors[i]))
+            if (this.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
             {
                 this.gameObject.transform.Find("EquipSlotLabel").gameObject.SetActive(true);
                 // The slot index is zero-based: a match at index 1 shows "SLOT 2".

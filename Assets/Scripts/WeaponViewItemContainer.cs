@@ -92,7 +92,7 @@ public class WeaponViewItemContainer : MonoBehaviour
     {
         for (int i = 0; i < Common.mainUserInfo.currentWeapons.Length; i++)
         {
-            if (this.weaponData.index == (int)Common.mainUserInfo.currentWeapons[i])
+            if (this.weaponData.index == Common.mainUserInfo.currentWeapons[i])
             {
                 this.weaponSlotLabel.gameObject.SetActive(true);
                 this.weaponSlotLabel.text = "SLOT " + (i + 1);
@@ -105,7 +105,7 @@ public class WeaponViewItemContainer : MonoBehaviour
                 this.weaponSlotLabel.gameObject.SetActive(false);
 
                 // Only exactly 1 counts as owned here.
-                if (Common.mainUserInfo.weapon[(int)weaponData.index] == 1)
+                if (Common.mainUserInfo.weapon[weaponData.index] == 1)
                 {
                     this.weaponOwnedLabel.gameObject.SetActive(true);
 
