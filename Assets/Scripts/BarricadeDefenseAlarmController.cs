@@ -23,17 +23,12 @@ public class BarricadeDefenseAlarmController : MonoBehaviour {
 		this.gameObject.SetActive(true);
 
 		MeshRenderer target_MeshRender_Left = alarmObjectLeft.GetComponent<MeshRenderer>();
-		// The zero-alpha colours are built but never used; the fades and the final restore use the
-		// startLerp copies.
-		Color startColorLeft = new Color(target_MeshRender_Left.materials[0].color.r, target_MeshRender_Left.materials[0].color.g,target_MeshRender_Left.materials[0].color.b, 0.0f);
 		Color startLerpLeft = new Color(target_MeshRender_Left.materials[0].color.r, target_MeshRender_Left.materials[0].color.g, target_MeshRender_Left.materials[0].color.b, target_MeshRender_Left.materials[0].color.a);
 
 		MeshRenderer target_MeshRender_Center = alarmObjectCenter.GetComponent<MeshRenderer>();
-		Color startColorCenter = new Color(target_MeshRender_Center.materials[0].color.r, target_MeshRender_Center.materials[0].color.g,target_MeshRender_Center.materials[0].color.b, 0.0f);
 		Color startLerpCenter = new Color(target_MeshRender_Center.materials[0].color.r, target_MeshRender_Center.materials[0].color.g, target_MeshRender_Center.materials[0].color.b, target_MeshRender_Center.materials[0].color.a);
 
 		MeshRenderer target_MeshRender_Right = alarmObjectRight.GetComponent<MeshRenderer>();
-		Color startColorRight = new Color(target_MeshRender_Right.materials[0].color.r, target_MeshRender_Right.materials[0].color.g,target_MeshRender_Right.materials[0].color.b, 0.0f);
 		Color startLerpRight = new Color(target_MeshRender_Right.materials[0].color.r, target_MeshRender_Right.materials[0].color.g, target_MeshRender_Right.materials[0].color.b, target_MeshRender_Right.materials[0].color.a);
 
 		float lerpStart_Time = Time.time;

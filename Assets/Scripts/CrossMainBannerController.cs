@@ -83,10 +83,8 @@ public class CrossMainBannerController : MonoBehaviour {
 	}
 
 	public void OnClickBanner(){
-		string url = string.Empty;
 		// Always opens the Google Play link, whatever the platform. The apple list is never read
 		// here.
-		url = market_google_url[this.crossMainBannerIndex];
-		Application.OpenURL(url);
+		Application.OpenURL(market_google_url[this.crossMainBannerIndex]);
 	}
 }

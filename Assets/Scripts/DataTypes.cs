@@ -22,8 +22,6 @@ public enum ItemType { Weapon, Survivor, SurvivorGacha, TNT, HP }
 
 public enum RewardType { Gold, Dia, Size }
 
-public enum GoodsRetentionType { Get, Used }
-
 public enum ZombieType { Zombie_0, Zombie_Boss, Zombie_Tutorial, Zombie_Revival, Zombie_Bomb }
 
 public enum GunType { AR, SR, SG }

@@ -78,18 +78,14 @@ public class MultiAIManager : MonoBehaviour
 
     public string GetAIPlaterName()
     {
-        string name = "Sophia";
         // The integer Random.Range excludes its maximum, so any index from 0 to Length-1 can be
         // picked.
-        name = aiPlayerNames[Random.Range(0, aiPlayerNames.Length)];
-        return name;
+        return aiPlayerNames[Random.Range(0, aiPlayerNames.Length)];
     }
 
     public string GetAIPlaterCountryCode()
     {
-        string countryCode = "UN";
-        countryCode = aiPlayerCountryCodes[Random.Range(0, aiPlayerCountryCodes.Length)];
-        return countryCode;
+        return aiPlayerCountryCodes[Random.Range(0, aiPlayerCountryCodes.Length)];
     }
 
     public Texture2D GetAIPlaterIcon()

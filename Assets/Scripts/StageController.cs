@@ -75,9 +75,7 @@ public class StageController : MonoBehaviour
     /// </summary>
     private int Compare(int[] a, int[] b)
     {
-        int obj = a[1];
-        int obj2 = b[1];
-        return obj.CompareTo(obj2);
+        return a[1].CompareTo(b[1]);
     }
 
     private void Awake()
@@ -120,8 +118,7 @@ public class StageController : MonoBehaviour
         {
             infinitiModeWaveIndex = 0;
 
-            InfinitiGameData temp_infinitiGameData = new InfinitiGameData();
-            temp_infinitiGameData = GameDataBase.GetInstance().infinitiGameDatase[infinitiModeWaveIndex];
+            InfinitiGameData temp_infinitiGameData = GameDataBase.GetInstance().infinitiGameDatase[infinitiModeWaveIndex];
             zombieGroupDatas = GameDataBase.GetInstance().GetZombieGroupDatas(temp_infinitiGameData.zombieGroupIndex);
             currentLiveZombie = temp_infinitiGameData.zombieCount;
             this.zombieCreateCount = temp_infinitiGameData.zombieCount;
@@ -132,8 +129,7 @@ public class StageController : MonoBehaviour
         {
             multiModeWaveIndex = 0;
 
-            MultiGameData temp_multiGameData = new MultiGameData();
-            temp_multiGameData = GameDataBase.GetInstance().multiGameDatase[multiModeWaveIndex];
+            MultiGameData temp_multiGameData = GameDataBase.GetInstance().multiGameDatase[multiModeWaveIndex];
             zombieGroupDatas = GameDataBase.GetInstance().GetZombieGroupDatas(temp_multiGameData.zombieGroupIndex);
             currentLiveZombie = temp_multiGameData.zombieCount;
             this.zombieCreateCount = temp_multiGameData.zombieCount;
@@ -483,8 +479,7 @@ public class StageController : MonoBehaviour
                 infinitiModeWaveIndex = infinitiModeWaveIndex + 1;
             }
 
-            InfinitiGameData temp_infinitiGameData = new InfinitiGameData();
-            temp_infinitiGameData = GameDataBase.GetInstance().infinitiGameDatase[infinitiModeWaveIndex];
+            InfinitiGameData temp_infinitiGameData = GameDataBase.GetInstance().infinitiGameDatase[infinitiModeWaveIndex];
             zombieGroupDatas = GameDataBase.GetInstance().GetZombieGroupDatas(temp_infinitiGameData.zombieGroupIndex);
             currentLiveZombie = temp_infinitiGameData.zombieCount;
             this.zombieCreateCount = temp_infinitiGameData.zombieCount;
@@ -498,8 +493,7 @@ public class StageController : MonoBehaviour
                 multiModeWaveIndex = multiModeWaveIndex + 1;
             }
 
-            MultiGameData temp_multiGameData = new MultiGameData();
-            temp_multiGameData = GameDataBase.GetInstance().multiGameDatase[multiModeWaveIndex];
+            MultiGameData temp_multiGameData = GameDataBase.GetInstance().multiGameDatase[multiModeWaveIndex];
             zombieGroupDatas = GameDataBase.GetInstance().GetZombieGroupDatas(temp_multiGameData.zombieGroupIndex);
             currentLiveZombie = temp_multiGameData.zombieCount;
             this.zombieCreateCount = temp_multiGameData.zombieCount;

@@ -187,14 +187,6 @@ public class UserInfo
             gold = 0;
         }
 
-        GoodsRetentionType tempGoodsType = GoodsRetentionType.Get;
-
-        if (addGold < 0)
-        {
-            tempGoodsType = GoodsRetentionType.Used;
-            addGold *= -1;
-        }
-
         SaveData();
     }
 
@@ -208,14 +200,6 @@ public class UserInfo
         if (cash < 0)
         {
             cash = 0;
-        }
-
-        GoodsRetentionType tempGoodsType = GoodsRetentionType.Get;
-
-        if (addCash < 0)
-        {
-            tempGoodsType = GoodsRetentionType.Used;
-            addCash *= -1;
         }
 
         SaveData();
