@@ -305,15 +305,14 @@ public class StageController : MonoBehaviour
         }
 
         ZombieGroupData zombieGroupData = null;
-        int j;
 
         // Each group gets an independent roll of 1 to 99 in list order, so earlier groups win more
         // often than their probability alone suggests. A probability of 99 or more always matches.
-        for (j = 0; j < zombieGroupDatas.Count; j++)
+        for (int i = 0; i < zombieGroupDatas.Count; i++)
         {
-            if (Random.Range(1, 100) <= zombieGroupDatas[j].probability)
+            if (Random.Range(1, 100) <= zombieGroupDatas[i].probability)
             {
-                zombieGroupData = zombieGroupDatas[j];
+                zombieGroupData = zombieGroupDatas[i];
                 break;
             }
         }
@@ -322,11 +321,11 @@ public class StageController : MonoBehaviour
         // used, which throws if zombieGroupDatas is empty.
         if (zombieGroupData == null)
         {
-            for (int k = 0; k < zombieGroupDatas.Count; k++)
+            for (int i = 0; i < zombieGroupDatas.Count; i++)
             {
-                if (zombieGroupDatas[k].zombieType == ZombieType.Zombie_0)
+                if (zombieGroupDatas[i].zombieType == ZombieType.Zombie_0)
                 {
-                    zombieGroupData = zombieGroupDatas[k];
+                    zombieGroupData = zombieGroupDatas[i];
                 }
             }
         }
@@ -342,11 +341,11 @@ public class StageController : MonoBehaviour
         // Picks the first, lowest weight that is at least the roll. With weights 20, 30, 50 and a
         // roll of 25, entry 30 is taken. The roll is 1 to 99, so a weight of 100 or more always
         // matches.
-        for (int l = 0; l < pathPerDatase.Count; l++)
+        for (int i = 0; i < pathPerDatase.Count; i++)
         {
-            if (pathPerDatase[l][1] >= random)
+            if (pathPerDatase[i][1] >= random)
             {
-                getThreewayZombieIndexList.Add(l);
+                getThreewayZombieIndexList.Add(i);
                 break;
             }
         }
@@ -360,11 +359,11 @@ public class StageController : MonoBehaviour
         // Adds every entry with the same weight, including the one already chosen, so ties are
         // split at random. With weights 30, 30, 40 and a roll of 25, the list becomes {0, 0, 1},
         // and entry 0 is twice as likely.
-        for (int m = 0; m < pathPerDatase.Count; m++)
+        for (int i = 0; i < pathPerDatase.Count; i++)
         {
-            if (pathPerDatase[m][1] == pathPerDatase[getThreewayZombieIndexList[0]][1])
+            if (pathPerDatase[i][1] == pathPerDatase[getThreewayZombieIndexList[0]][1])
             {
-                getThreewayZombieIndexList.Add(m);
+                getThreewayZombieIndexList.Add(i);
             }
         }
 

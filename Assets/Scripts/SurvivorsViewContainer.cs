@@ -349,14 +349,14 @@ public class SurvivorsViewContainer : MonoBehaviour
                     }
                 }
 
-                foreach (SurvivorsViewItemContainer object1 in survivorsViewItemContainers)
+                foreach (SurvivorsViewItemContainer itemContainer in survivorsViewItemContainers)
                 {
                     for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
                     {
-                        if (object1.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
+                        if (itemContainer.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
                         {
                             checkCount++;
-                            object1.gameObject.SetActive(false);
+                            itemContainer.gameObject.SetActive(false);
                         }
                     }
 
@@ -391,11 +391,11 @@ public class SurvivorsViewContainer : MonoBehaviour
                 }
             }
 
-            foreach (SurvivorsViewItemContainer object1 in survivorsViewItemContainers)
+            foreach (SurvivorsViewItemContainer itemContainer in survivorsViewItemContainers)
             {
                 for (int i = 0; i < Common.mainUserInfo.currentSurvivors.Length; i++)
                 {
-                    if (object1.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
+                    if (itemContainer.survivorCardData.index == Common.mainUserInfo.currentSurvivors[i])
                     {
                         checkCount ++;
 
@@ -403,11 +403,11 @@ public class SurvivorsViewContainer : MonoBehaviour
                         // the tab: equipped cards hide on COMPOSE and show on CURRENT.
                         if (this.tapType == TapType.COMPOSE)
                         {
-                            object1.gameObject.SetActive(false);
+                            itemContainer.gameObject.SetActive(false);
                         }
                         else if (this.tapType == TapType.CURRENT)
                         {
-                            object1.gameObject.SetActive(true);
+                            itemContainer.gameObject.SetActive(true);
                         }
                     }
                 }
